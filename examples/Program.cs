@@ -13,8 +13,9 @@ namespace examples
                 case "xpr": return xpr(args[1], args[2]);
                 case "stamp": return stamp(args[1], args[2], args[3], args[4]);
                 case "cancel": return cancel(args[1], args[2], args[3], args[4]);
+                case "mysql": return mysql();
             }
-            Console.WriteLine("uso: examples <xpr|stamp|cancel> ...");
+            Console.WriteLine("uso: examples <xpr|stamp|cancel|mysql> ...");
             return 1;
         }
 

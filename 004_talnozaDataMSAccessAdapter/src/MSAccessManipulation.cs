@@ -29,8 +29,8 @@ namespace talnoza.Data.MSAccessAdapter
             if (entidad.LoadLevel == loadLevel.Basic)
                 ll = loadLevel.BasicAndFrstChilds;
             if (entidad.LoadLevel == loadLevel.BasicAndFrstChilds)
-                ll = loadLevel.All;
-            if (entidad.LoadLevel == loadLevel.All)
+                ll = loadLevel.Childs1;
+            if (entidad.LoadLevel == loadLevel.Childs1)
                 ll = loadLevel.AllAndFrstChilds;
             if (entidad.sys_pk < 1)
                 return load(entidad, entidad.sys_guid, ll);
@@ -65,8 +65,8 @@ namespace talnoza.Data.MSAccessAdapter
             if (col.LoadLevel == loadLevel.Basic)
                 return load(col, loadLevel.BasicAndFrstChilds);
             if (col.LoadLevel == loadLevel.BasicAndFrstChilds)
-                return load(col, loadLevel.All);
-            if (col.LoadLevel == loadLevel.All)
+                return load(col, loadLevel.Childs1);
+            if (col.LoadLevel == loadLevel.Childs1)
                 return load(col, loadLevel.AllAndFrstChilds);
             if (col.LoadLevel == loadLevel.AllAndFrstChilds)
                 return load(col, loadLevel.AllAndFrstChilds);
@@ -605,7 +605,7 @@ namespace talnoza.Data.MSAccessAdapter
             }
             cmd.Connection = ThisAccess.DBEngine.ADONetConnection;
             cmd.Parameters.Clear();
-            cmd.CommandText = "SELECT sys_lockinfo.sys_pk FROM  sys_lockinfo INNER JOIN sys_session ON sys_lockinfo.sys_token=sys_session.sys_pk WHERE sys_table=" + Convert.ToInt32(res).ToString() + " AND sys_session.sys_guid=? AND (sys_session.sys_deleted) IS NULL AND (sys_lockinfo.sys_active) IS NULL;";
+            cmd.CommandText = "SELECT sys_lockinfo.sys_pk FROM  sys_lockinfo INNER JOIN sys_session ON sys_lockinfo.sys_token=sys_session.sys_pk WHERE sys_table=" + Convert.ToInt32(res).ToString() + " AND sys_session.sys_guid=? AND (sys_session.sys_deleted) IS NULL AND sys_lockinfo.sys_active=1;";
             cmd.Parameters.AddWithValue("@token", ThisAccess.Session.Token ?? "");
             try
             {
@@ -938,7 +938,7 @@ namespace talnoza.Data.MSAccessAdapter
             string strsql, tablename;
             int sys_pk;
             OleDbCommand cmd;
-            OleDbDataReader reader = getReader("SELECT sys_table, sys_row FROM sys_lockinfo WHERE sys_token=" + ThisAccess.Session.TokenKey.ToString() + " AND sys_pk=" + lockID.ToString());
+            OleDbDataReader reader = getReader("SELECT sys_catalog.objectname, sys_lockinfo.sys_row FROM sys_lockinfo INNER JOIN sys_catalog ON sys_lockinfo.sys_table=sys_catalog.sys_pk WHERE sys_lockinfo.sys_token=" + ThisAccess.Session.TokenKey.ToString() + " AND sys_lockinfo.sys_pk=" + lockID.ToString());
             if (!reader.HasRows)
             {
                 ThisAccess.LastException.Exception = null;

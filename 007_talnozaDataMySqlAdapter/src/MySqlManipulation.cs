@@ -372,16 +372,16 @@ namespace talnoza.Data.MySqlAdapter
 									campotemp = entidad.addField(fieldTypes.Binary,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
 									((binaryField)campotemp).size = (int)extraerFields.Rows[i]["ColumnSize"];
 									break;
-								case "smallint": entidad.addField(fieldTypes.Short,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
+								case "smallint": case "int16": entidad.addField(fieldTypes.Short,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
 									break;
-								case "int": entidad.addField(fieldTypes.Integer,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
+								case "int": case "int32": entidad.addField(fieldTypes.Integer,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
 									break;
-								case "bigint" : entidad.addField(fieldTypes.Long,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
+								case "bigint" : case "int64": entidad.addField(fieldTypes.Long,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
 									break;
-								case "decimal": 
+								case "decimal": case "newdecimal":
 									campotemp = entidad.addField(fieldTypes.Decimal,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
-									((decimalField)campotemp).precision = (byte)extraerFields.Rows[i]["NumericPrecision"];
-									((decimalField)campotemp).scale = (byte)extraerFields.Rows[i]["NumericScale"];
+									((decimalField)campotemp).precision = Convert.ToByte(extraerFields.Rows[i]["NumericPrecision"]);
+									((decimalField)campotemp).scale = Convert.ToByte(extraerFields.Rows[i]["NumericScale"]);
 									break;
 									case "bit": entidad.addField(fieldTypes.Boolean,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
 									break;
@@ -401,15 +401,14 @@ namespace talnoza.Data.MySqlAdapter
 									break;
 								case "numeric":
 									campotemp = entidad.addField(fieldTypes.Decimal,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
-									((decimalField)campotemp).precision = (byte)extraerFields.Rows[i]["NumericPrecision"];
-									((decimalField)campotemp).scale = (byte)extraerFields.Rows[i]["NumericScale"];
+									((decimalField)campotemp).precision = Convert.ToByte(extraerFields.Rows[i]["NumericPrecision"]);
+									((decimalField)campotemp).scale = Convert.ToByte(extraerFields.Rows[i]["NumericScale"]);
 									break;
 									case "byte" : case "tinyint" : entidad.addField(fieldTypes.Short,camponom,(bool)extraerFields.Rows[i]["AllowDBNull"],false);
 									break;
 
 							}
 
-							camponom="";
 							
 						}
 
@@ -718,7 +717,7 @@ namespace talnoza.Data.MySqlAdapter
 			cmd.Parameters.Clear();
 
   			cmd.CommandText = "SELECT sys_lockinfo.sys_pk FROM  sys_lockinfo INNER JOIN sys_session ON sys_lockinfo.sys_token=sys_session.sys_pk WHERE sys_table="+Convert.ToInt32(tableid).ToString()+
-				" AND sys_session.sys_guid=@token AND (sys_session.sys_deleted) IS NULL AND (sys_lockinfo.sys_active) IS NULL;";
+				" AND sys_session.sys_guid=@token AND (sys_session.sys_deleted) IS NULL AND sys_lockinfo.sys_active=1;";
 			cmd.Parameters.AddWithValue("@token",ThisAccess.Session.Token);
 			try
 			{
