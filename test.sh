@@ -29,6 +29,10 @@ mysql -e "CREATE USER IF NOT EXISTS '$user'@'localhost' IDENTIFIED BY '$pwd';
   CREATE USER IF NOT EXISTS '$user'@'%' IDENTIFIED BY '$pwd';
   GRANT ALL PRIVILEGES ON *.* TO '$user'@'localhost' WITH GRANT OPTION;
   GRANT ALL PRIVILEGES ON *.* TO '$user'@'%' WITH GRANT OPTION;"
+# The ERP's sample database (stubs/ERP/erp-db.sql) for the examples; the tests load their own copies.
+erp=${ENTERPRISE_ERP_DB:-erp}
+mysql -e "DROP DATABASE IF EXISTS $erp; CREATE DATABASE $erp CHARACTER SET utf8mb4;"
+mysql --default-character-set=utf8mb4 "$erp" < stubs/ERP/erp-db.sql
 export MONO_IOMAP=all
 dotnet build EnterpriseApplications.sln
 xvfb-run -a dotnet test tests/tests.csproj --no-build
