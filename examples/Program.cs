@@ -14,8 +14,9 @@ namespace examples
                 case "stamp": return stamp(args[1], args[2], args[3], args[4]);
                 case "cancel": return cancel(args[1], args[2], args[3], args[4]);
                 case "mysql": return mysql();
+                case "cfd": return cfd(args.Length > 1 && args[1] == "cancel");
             }
-            Console.WriteLine("uso: examples <xpr|stamp|cancel|mysql> ...");
+            Console.WriteLine("uso: examples <xpr|stamp|cancel|mysql|cfd> ...");
             return 1;
         }
 

@@ -10,9 +10,9 @@ using System.Windows.Forms;
 namespace CFDmng
 {
     /// <summary>
-    /// Invoice list dialog used only with OLE DB connections (see showCFDList), so
-    /// cMain.getDataList returns a DataSet here. It runs in one of two modes: deleting unstamped
-    /// invoices, or marking stamped CFDI as cancelled.
+    /// Invoice list dialog used with OLE DB connections (see showCFDList), where
+    /// cMain.getDataList returns a DataSet; dlgCFDs reads an ADODB Recordset instead. It runs in
+    /// one of two modes: deleting unstamped invoices, or marking stamped CFDI as cancelled.
     /// </summary>
     public class dlgCFDsFD : Form
     {
@@ -346,9 +346,7 @@ namespace CFDmng
                     return false; 
                 }
                 DataSet ds1 = null;
-                // The cast holds because this dialog is only opened for OLE DB, where getDataList
-                // returns a DataSet.
-                ds1 =(DataSet) ds;
+                ds1 = toDataSet(ds);
                 foreach (DataRow r in ds1.Tables[0].Rows)
                 {
                     // The folio is zero-padded to 8 digits after the series. For example, series
@@ -381,6 +379,14 @@ namespace CFDmng
                 main.msg(ex.Message, MessageBoxIcon.Warning);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// On OLE DB, getDataList returns a DataSet.
+        /// </summary>
+        protected virtual DataSet toDataSet(object data)
+        {
+            return (DataSet)data;
         }
 
         private void chkSelAll_CheckedChanged(object sender, EventArgs e)
