@@ -1,5 +1,7 @@
 // The ERP's part for its hosted plug-ins: a connection to its database, handed to the part.
 using System;
+using System.Linq;
+using System.Windows.Forms;
 
 namespace examples
 {
@@ -23,6 +25,19 @@ namespace examples
                 main.showCFDListForCancel();
             else
                 main.showCFDList();
+            return 0;
+        }
+    
+        static int diot()
+        {
+            GenerateDIOT.cMain main = new GenerateDIOT.cMain();
+            main.setObjects(new EDOFx.EDO_Fx { ADOCnn = erpConnection() });
+            main.elegirFecha();
+            // The ERP's message loop keeps the grid open until the user leaves it.
+            GenerateDIOT.frmBrowser browser = Application.OpenForms.OfType<GenerateDIOT.frmBrowser>().FirstOrDefault();
+            if (browser != null)
+                Application.Run(browser);
+            Console.WriteLine(main.lastErrorDescription);
             return 0;
         }
     }

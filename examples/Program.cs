@@ -15,8 +15,9 @@ namespace examples
                 case "cancel": return cancel(args[1], args[2], args[3], args[4]);
                 case "mysql": return mysql();
                 case "cfd": return cfd(args.Length > 1 && args[1] == "cancel");
+                case "diot": return diot();
             }
-            Console.WriteLine("uso: examples <xpr|stamp|cancel|mysql|cfd> ...");
+            Console.WriteLine("uso: examples <xpr|stamp|cancel|mysql|cfd|diot> ...");
             return 1;
         }
 

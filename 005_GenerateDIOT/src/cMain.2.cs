@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using GLOBALES;
 
 
 namespace GenerateDIOT
@@ -42,7 +41,7 @@ namespace GenerateDIOT
                     {
                         ADODB.Recordset r_DIOT = new ADODB.Recordset();
                         // Abrir el recordset
-                        r_DIOT.Open("select DDiot.Descuento,Pais.Sys_PK as PKPais, Pais.Codigo as IDPais,TipoOperacion.ID, Proveedor.RFC, Proveedor.Nombre,DDiot.Importe, DDiot.TImpuesto, DDiot.TasaIVA, ut_diot.RetIVA, ut_diot.Importado from (ut_diot inner join ((ut_Gasto inner join TipoOperacion on ut_Gasto.TipoOperacion=TipoOperacion.Sys_PK) inner join (Proveedor inner join (Domicilio inner join (Ciudad inner join (EdoProv inner join Pais on EdoProv.IPais=Pais.Sys_PK) on Ciudad.Estado=EdoProv.Sys_PK) on Domicilio.ICiudad=Ciudad.Sys_PK) on Proveedor.Domicilio1=Domicilio.Sys_PK) on ut_Gasto.IProveedor=Proveedor.Sys_PK) on ut_diot.IGasto=ut_Gasto.Sys_PK) inner join DDiot on ut_diot.Sys_PK=DDiot.FK_Diot where ut_diot.IGasto=" + VENTA, GLOBALES.EDO.ADOCnn);
+                        r_DIOT.Open("select DDiot.Descuento,Pais.Sys_PK as PKPais, Pais.Codigo as IDPais,TipoOperacion.ID, Proveedor.RFC, Proveedor.Nombre,DDiot.Importe, DDiot.TImpuesto, DDiot.TasaIVA, ut_diot.RetIVA, ut_diot.Importado from (ut_diot inner join ((ut_Gasto inner join TipoOperacion on ut_Gasto.TipoOperacion=TipoOperacion.Sys_PK) inner join (Proveedor inner join (Domicilio inner join (Ciudad inner join (EdoProv inner join Pais on EdoProv.IPais=Pais.Sys_PK) on Ciudad.Estado=EdoProv.Sys_PK) on Domicilio.ICiudad=Ciudad.Sys_PK) on Proveedor.Domicilio1=Domicilio.Sys_PK) on ut_Gasto.IProveedor=Proveedor.Sys_PK) on ut_diot.IGasto=ut_Gasto.Sys_PK) inner join DDiot on ut_diot.Sys_PK=DDiot.FK_Diot where ut_diot.IGasto=" + VENTA, EDO.ADOCnn);
                         while (!r_DIOT.EOF)
                         {
                             if (r_DIOT.Fields["Importe"].Value > 0)

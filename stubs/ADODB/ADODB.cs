@@ -83,7 +83,16 @@ namespace ADODB
             table = new DataTable();
             using (MySqlDataReader reader = cmd.ExecuteReader())
             {
-                table.Load(reader);
+                // Rows are copied as they come: DataTable.Load would merge the rows of a join that
+                // repeat a key column.
+                for (int i = 0; i < reader.FieldCount; i++)
+                    table.Columns.Add(table.Columns.Contains(reader.GetName(i)) ? reader.GetName(i) + i : reader.GetName(i), reader.GetFieldType(i));
+                object[] values = new object[reader.FieldCount];
+                while (reader.Read())
+                {
+                    reader.GetValues(values);
+                    table.Rows.Add(values);
+                }
                 recordsAffected = reader.RecordsAffected;
             }
             position = 0;
