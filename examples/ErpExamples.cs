@@ -8,11 +8,16 @@ namespace examples
     static partial class Program
     {
         // The ERP's database: ENTERPRISE_ERP_DB (default erp) on the database settings above.
+        static string erpConnectionString()
+        {
+            return "Server=" + dbHost + ";User Id=" + dbUser + ";Password=" + dbPwd + ";SslMode=None;CharSet=utf8mb4;Database="
+                + (Environment.GetEnvironmentVariable("ENTERPRISE_ERP_DB") ?? "erp");
+        }
+
         static ADODB.Connection erpConnection()
         {
             ADODB.Connection cnn = new ADODB.Connection();
-            cnn.ConnectionString = "Server=" + dbHost + ";User Id=" + dbUser + ";Password=" + dbPwd + ";SslMode=None;CharSet=utf8mb4;Database="
-                + (Environment.GetEnvironmentVariable("ENTERPRISE_ERP_DB") ?? "erp");
+            cnn.ConnectionString = erpConnectionString();
             cnn.Open();
             return cnn;
         }
@@ -38,6 +43,22 @@ namespace examples
             if (browser != null)
                 Application.Run(browser);
             Console.WriteLine(main.lastErrorDescription);
+            return 0;
+        }
+    
+        // The designer on the template file (its folder is the template folder), or on a new one.
+        static int template(string file)
+        {
+            dsgnTemplateTXTC2.cMain main = new dsgnTemplateTXTC2.cMain();
+            MySql.Data.MySqlClient.MySqlConnection cnn = new MySql.Data.MySqlClient.MySqlConnection(erpConnectionString());
+            cnn.Open();
+            main.cmConnection.connection = cnn;
+            main.cmConnection.cnnType = dsgnTemplateTXTC2.cCommonConnection.enumConnectionType.cMySQL;
+            main.valueTemplatePath = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(file == "" ? "." : file));
+            if (file == "")
+                main.newTemplate();
+            else
+                main.editTemplate(file);
             return 0;
         }
     }

@@ -16,8 +16,9 @@ namespace examples
                 case "mysql": return mysql();
                 case "cfd": return cfd(args.Length > 1 && args[1] == "cancel");
                 case "diot": return diot();
+                case "template": return template(args.Length > 1 ? args[1] : "");
             }
-            Console.WriteLine("uso: examples <xpr|stamp|cancel|mysql|cfd|diot> ...");
+            Console.WriteLine("uso: examples <xpr|stamp|cancel|mysql|cfd|diot|template> ...");
             return 1;
         }
 

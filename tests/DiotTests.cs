@@ -44,23 +44,9 @@ namespace tests
             Assert.Equal("El elemento RFC para el tipo de proveedor nacional es obligatorio.", main.lastErrorDescription);
         }
 
-        /// <summary>Answers the next modal dialog from the message loop it runs.</summary>
-        static void answer<T>(System.Action<T> act) where T : Form
-        {
-            Timer t = new Timer { Interval = 100 };
-            t.Tick += (s, e) =>
-            {
-                T f = Application.OpenForms.OfType<T>().LastOrDefault();
-                if (f == null) return;
-                t.Stop();
-                act(f);
-            };
-            t.Start();
-        }
-
         frmBrowser showMarch2025()
         {
-            answer<frmRangoDeFechas>(f =>
+            Ui.Answer<frmRangoDeFechas>(f =>
             {
                 Db.Field<NumericUpDown>(f, "numYear").Value = 2025;
                 Db.Field<ComboBox>(f, "cmbMes").SelectedIndex = 2;
@@ -90,7 +76,7 @@ namespace tests
             string folder = Path.Combine(Path.GetTempPath(), Db.NewName("diot"));
             Directory.CreateDirectory(folder);
             // The folder picker of Exportar is answered as the user would: a folder, then OK.
-            answer<Form>(f =>
+            Ui.Answer(f => f.GetType().Name == "DialogForm", f =>
             {
                 ((FolderBrowserDialog)Db.Field<CommonDialog>(f, "owner")).SelectedPath = folder;
                 f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();

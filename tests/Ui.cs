@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace tests
+{
+    /// <summary>Answers modal windows as a user would, from the message loop that shows them.</summary>
+    static class Ui
+    {
+        public static void Answer(Func<Form, bool> match, Action<Form> act)
+        {
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
+            {
+                Form f = Application.OpenForms.Cast<Form>().LastOrDefault(match);
+                if (f == null || !f.Visible) return;
+                t.Stop();
+                act(f);
+            };
+            t.Start();
+        }
+
+        public static void Answer<T>(Action<T> act) where T : Form
+        {
+            Answer(f => f is T, f => act((T)f));
+        }
+
+        /// <summary>Answers the next message box; the function returns its text.</summary>
+        public static Func<string> AnswerMessage(DialogResult result)
+        {
+            string text = null;
+            Answer(f => f.GetType().Name == "MessageBoxForm", f =>
+            {
+                text = Db.Field<string>(f, "msgbox_text");
+                f.DialogResult = result;
+            });
+            return () => text;
+        }
+
+        /// <summary>Runs a method of a form as its own buttons and menus do.</summary>
+        public static object Call(object o, string name, params object[] args)
+        {
+            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(o, args);
+        }
+    }
+}
