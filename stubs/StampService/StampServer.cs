@@ -79,7 +79,7 @@ namespace StampService
             {
                 ctx.Response.StatusCode = 500;
                 ctx.Response.ContentType = "text/xml; charset=utf-8";
-                respuesta = "<soap:Fault><faultcode>soap:Server</faultcode><faultstring>" + SecurityElement(ex.Message) + "</faultstring></soap:Fault>";
+                respuesta = "<soap:Fault><faultcode>soap:Server</faultcode><faultstring>" + escape(ex.Message) + "</faultstring></soap:Fault>";
             }
             byte[] datos = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"" + soapNs + "\"><soap:Body>" + respuesta + "</soap:Body></soap:Envelope>");
             ctx.Response.ContentLength64 = datos.Length;
@@ -87,7 +87,7 @@ namespace StampService
             ctx.Response.Close();
         }
 
-        private static string SecurityElement(string s)
+        private static string escape(string s)
         {
             return System.Security.SecurityElement.Escape(s ?? "");
         }
@@ -101,7 +101,7 @@ namespace StampService
         private static string resultado(string operacion, long codigo, string descripcion, string resto)
         {
             return "<" + operacion + "Response xmlns=\"" + ns + "\"><" + operacion + "Result><ErrorCodigo>" + codigo +
-                "</ErrorCodigo><ErrorDescripcion>" + SecurityElement(descripcion) + "</ErrorDescripcion>" + resto +
+                "</ErrorCodigo><ErrorDescripcion>" + escape(descripcion) + "</ErrorDescripcion>" + resto +
                 "</" + operacion + "Result></" + operacion + "Response>";
         }
 
@@ -193,13 +193,13 @@ namespace StampService
                     if (!timbrados.TryGetValue(uuid, out emisor) || emisor != rfcEmisor || cancelados.Contains(uuid))
                         continue;
                     cancelados.Add(uuid);
-                    uuids.Append("<string>" + SecurityElement(uuid) + "</string>");
-                    folios.Append("<Folios><UUID>" + SecurityElement(uuid) + "</UUID><EstatusUUID>201</EstatusUUID></Folios>");
+                    uuids.Append("<string>" + escape(uuid) + "</string>");
+                    folios.Append("<Folios><UUID>" + escape(uuid) + "</UUID><EstatusUUID>201</EstatusUUID></Folios>");
                 }
             if (uuids.Length == 0)
                 return resultado("cancelarCFDI", 205, "Ningún UUID fue timbrado por este servicio para el RFC " + rfcEmisor + ".", "<ack></ack><text>No cancelado</text>");
-            string ack = "<Acuse Fecha=\"" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "\" RfcEmisor=\"" + SecurityElement(rfcEmisor) + "\">" + folios + "</Acuse>";
-            return resultado("cancelarCFDI", 0, "", "<ack>" + SecurityElement(ack) + "</ack><text>Cancelado</text><uuid>" + uuids + "</uuid>");
+            string ack = "<Acuse Fecha=\"" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + "\" RfcEmisor=\"" + escape(rfcEmisor) + "\">" + folios + "</Acuse>";
+            return resultado("cancelarCFDI", 0, "", "<ack>" + escape(ack) + "</ack><text>Cancelado</text><uuid>" + uuids + "</uuid>");
         }
     }
 }
