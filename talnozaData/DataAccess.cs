@@ -13,19 +13,7 @@ namespace talnoza.Data.DataAccess
     /// </summary>
     public abstract class Engine
     {
-        private string pEngineName = "";
-        private int pSchemaVersion = 0;
         private SQLDictionary pSQLdictionary = new SQLDictionary();
-
-        public string EngineName
-        {
-            get { return pEngineName; }
-        }
-
-        public int SchemaVersion
-        {
-            get { return pSchemaVersion; }
-        }
 
         public SQLDictionary SQLdictionary
         {
@@ -34,8 +22,6 @@ namespace talnoza.Data.DataAccess
 
         protected void initEngine(string engineName, string XMLSQLData, int SchemaVersion)
         {
-            pEngineName = engineName;
-            pSchemaVersion = SchemaVersion;
             pSQLdictionary = new SQLDictionary();
             if (XMLSQLData == null || XMLSQLData.Trim() == "")
                 return;

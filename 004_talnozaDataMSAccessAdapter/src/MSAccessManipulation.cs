@@ -605,7 +605,7 @@ namespace talnoza.Data.MSAccessAdapter
             }
             cmd.Connection = ThisAccess.DBEngine.ADONetConnection;
             cmd.Parameters.Clear();
-            cmd.CommandText = "SELECT sys_lockinfo.sys_pk FROM  sys_lockinfo INNER JOIN sys_session ON sys_lockinfo.sys_token=sys_session.sys_pk WHERE sys_table=" + Convert.ToInt32(res).ToString() + " AND sys_session.sys_guid=? AND (sys_session.sys_deleted) IS NULL AND sys_lockinfo.sys_active=1;";
+            cmd.CommandText = "SELECT sys_lockinfo.sys_pk FROM  sys_lockinfo INNER JOIN sys_session ON sys_lockinfo.sys_token=sys_session.sys_pk WHERE sys_table=" + Convert.ToInt32(res).ToString() + " AND sys_session.sys_guid=? AND (sys_session.sys_deleted) IS NULL AND sys_lockinfo.sys_active=-1;";
             cmd.Parameters.AddWithValue("@token", ThisAccess.Session.Token ?? "");
             try
             {
@@ -910,7 +910,7 @@ namespace talnoza.Data.MSAccessAdapter
                     return 0;
                 }
                 cmd.CommandText = "UPDATE " + tablename + " SET sys_lock=" + Convert.ToInt32(pkId).ToString() + " " +
-                    "WHERE ISNULL(sys_lock,1)=1 AND  sys_pk=" + sys_pk.ToString();
+                    "WHERE IIF(sys_lock IS NULL,1,sys_lock)=1 AND  sys_pk=" + sys_pk.ToString();
                 if (cmd.ExecuteNonQuery() != 1)
                 {
                     if (localTrans) rollback();
