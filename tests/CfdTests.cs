@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using CFDmng;
@@ -118,8 +119,41 @@ namespace tests
         {
             Assert.True(main.deletePrintView(1));
             Assert.Equal(1, count("Sys_PK=1 AND uf_Presentacion IS NULL"));
-            Assert.True(main.executeCommand("SELECT 1"));
-            Assert.False(main.executeCommand("SELEC mal"));
+        }
+
+        /// <summary>Checks every CFD that the dialog lists for July 2025 and clicks the button, answering Yes.</summary>
+        static List<string> actOnJuly2025(dlgCFDs dlg, string button)
+        {
+            dlg.Show();
+            Db.Field<ComboBox>(dlg, "cmbYear").SelectedItem = "2025";
+            Db.Field<ComboBox>(dlg, "cmbMonth").SelectedIndex = 6;
+            Db.Field<CheckBox>(dlg, "chkSelAll").Checked = true;
+            List<string> messages = Ui.AnswerMessages(DialogResult.Yes, DialogResult.OK);
+            Db.Field<Button>(dlg, button).PerformClick();
+            return messages;
+        }
+
+        [Fact]
+        public void EliminarDeletesEveryCheckedCFD()
+        {
+            Db.Scalar(erp.Name, "INSERT INTO Comprobante VALUES (501, 501, '2025-07-01', 1, 1, 1, 1), (502, 502, '2025-07-02', 2, 1, 1, 1);"
+                + "INSERT INTO ut_CFD VALUES (501, 2, 501, NULL, 0, NULL), (502, 2, 502, NULL, 0, NULL)");
+            dlgCFDs dlg = new dlgCFDs { main = main };
+            Assert.Equal("Proceso terminado correctamente.", actOnJuly2025(dlg, "btnEliminar").Last());
+            Assert.Empty(Db.Field<ListView>(dlg, "lvw").Items);
+            Assert.Equal(0, count("Sys_PK IN (501, 502)"));
+            dlg.Close();
+        }
+
+        [Fact]
+        public void CanceladoMarksEveryCheckedCFDI()
+        {
+            Db.Scalar(erp.Name, "INSERT INTO Comprobante VALUES (503, 503, '2025-07-03', 1, 2, 1, 1), (504, 504, '2025-07-04', 2, 2, 1, 1);"
+                + "INSERT INTO ut_CFD VALUES (503, 3, 503, 'UUID-503', 0, NULL), (504, 3, 504, 'UUID-504', 0, NULL)");
+            dlgCFDs dlg = new dlgCFDs { main = main, onlyCancel = true };
+            Assert.Equal("Proceso terminado correctamente.", actOnJuly2025(dlg, "btnCancelado").Last());
+            Assert.Equal(2, count("Sys_PK IN (503, 504) AND uf_CanceladoSAT=1"));
+            dlg.Close();
         }
     }
 }

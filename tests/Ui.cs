@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -36,6 +37,23 @@ namespace tests
                 f.DialogResult = result;
             });
             return () => text;
+        }
+
+        /// <summary>Answers the next message boxes in turn; the list gets their texts.</summary>
+        public static List<string> AnswerMessages(params DialogResult[] results)
+        {
+            List<string> texts = new List<string>();
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
+            {
+                Form f = Application.OpenForms.Cast<Form>().LastOrDefault(m => m.GetType().Name == "MessageBoxForm" && m.Visible && m.DialogResult == DialogResult.None);
+                if (f == null) return;
+                texts.Add(Db.Field<string>(f, "msgbox_text"));
+                f.DialogResult = results[texts.Count - 1];
+                if (texts.Count == results.Length) t.Stop();
+            };
+            t.Start();
+            return texts;
         }
 
         /// <summary>Runs a method of a form as its own buttons and menus do.</summary>

@@ -446,7 +446,7 @@ namespace CFDmng
                 bool bok = false;
                 if (MessageBox.Show("¿Está seguro que desea eliminar los comprobantes seleccioandos?", "Eliminar", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
-                    foreach (ListViewItem item in lvw.Items)
+                    foreach (ListViewItem item in new System.Collections.ArrayList(lvw.Items))
                     {
                         if (item.Checked)
                         {
@@ -503,7 +503,7 @@ namespace CFDmng
                 bool bok = false;
                 if (MessageBox.Show("Este proceso solo debe realizarlo cuando previamente se ha cancelado el comprobante usando el servicio del cancelación en la página web del SAT. ¿Está seguro que desea marcar los comprobantes como cancelados?", "Eliminar", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
-                    foreach (ListViewItem item in lvw.Items)
+                    foreach (ListViewItem item in new System.Collections.ArrayList(lvw.Items))
                     {
                         if (item.Checked)
                         {
