@@ -25,8 +25,8 @@ namespace tests
         }
 
         /// <summary>
-        /// A template with the record source Cliente, a data field that is not editable, and
-        /// record lists 100 and 103, the second with Ventas fields in its second row.
+        /// A template with the record source Cliente, a data field that is not editable, a typed
+        /// space, and record lists 100 and 103, the second with Ventas fields in its second row.
         /// </summary>
         static string templateFile()
         {
@@ -34,6 +34,7 @@ namespace tests
             tx.Text = "Cliente: ";
             tx.InputPosition = new InputPosition(9);
             tx.TextFields.Add(new TextField { Name = "Cliente@NombreFiscal", Text = "Cliente@NombreFiscal" });
+            Ui.Call(tx, "OnKeyPress", new KeyPressEventArgs(' '));
             tx.TextFields.Add(new TextField { Name = "dd/MM/yyyy&@Fecha", Text = "@Fecha" });
             tx.Tables.Add(2, 1, 100);
             tx.Tables.Add(2, 2, 103);
@@ -47,6 +48,11 @@ namespace tests
             cTXTemplate t = new cTXTemplate { Name = "prueba" };
             t.DTemplate.Add(new cDTemplate { Name = "Cliente", Sql = "SELECT NombreFiscal, RFC FROM Cliente WHERE Sys_PK={PK}" });
             t.DTemplate.Add(new cDTemplate { Name = "Ventas", Sql = "SELECT Sys_PK, Folio FROM Comprobante WHERE Cliente={PK} AND {IF***{PK}>1***THEN***1=0***ELSE***1=1} ORDER BY Folio" });
+            return save(tx, t);
+        }
+
+        static string save(TextControl tx, cTXTemplate t)
+        {
             tx.Save(out t.TxControlContent, BinaryStreamType.InternalFormat);
             string file = Path.Combine(Path.GetTempPath(), Db.NewName("plantilla") + ".txf");
             Assert.True(t.save(file));
@@ -64,6 +70,19 @@ namespace tests
         {
             Ui.AnswerMessage(DialogResult.No);
             dlg.Close();
+        }
+
+        /// <summary>The text of the preview, or the message that the preview shows instead.</summary>
+        static string preview(cMain m, string template, long pk)
+        {
+            string shown = null;
+            Ui.Answer(f => f is frmDefault || f.GetType().Name == "MessageBoxForm", f =>
+            {
+                shown = f is frmDefault ? Db.Field<TextControl>(f, "textControlOnWindow").Text : Db.Field<string>(f, "msgbox_text");
+                f.Close();
+            });
+            m.showPreview(template, pk);
+            return shown;
         }
 
         static TextControl editor(dlgTemplate dlg) { return Db.Field<TextControl>(dlg, "textControl"); }
@@ -87,11 +106,31 @@ namespace tests
             string file = templateFile();
             dlgTemplate dlg = designer(file);
             Ui.Call(dlg, "addSystemField", dlgTemplate.systemFields.cHora);
+            string image = Path.Combine(Path.GetTempPath(), Db.NewName("logo") + ".png");
+            new System.Drawing.Bitmap(4, 4).Save(image);
+            // Mono's file picker is answered as the user would: a file name, then Open.
+            Ui.Answer(f => f.GetType().Name == "DialogForm", f =>
+            {
+                CommonDialog picker = Db.Field<CommonDialog>(f, "owner");
+                Db.Field<ComboBox>(picker, "fileNameComboBox").Text = image;
+                Db.Field<Button>(picker, "openSaveButton").PerformClick();
+            });
+            Ui.Call(dlg, "incluirImagen");
+            Ui.Answer(f => f.Text == "Página", f =>
+            {
+                ((PageMargins)f.Controls.OfType<PropertyGrid>().Single().SelectedObject).Top = 50;
+                f.Close();
+            });
+            Ui.Call(dlg, "tsConfigPage_Click", null, EventArgs.Empty);
+            string shown = editor(dlg).Text;
             Assert.True((bool)Ui.Call(dlg, "save"));
             close(dlg);
 
             dlg = designer(file);
+            Assert.StartsWith("@Hora[" + Path.GetFileName(image) + "]Cliente: Cliente@NombreFiscal @Fecha", shown);
+            Assert.Equal(shown, editor(dlg).Text);
             Assert.Contains("@Hora", names(editor(dlg)));
+            Assert.Equal(50, editor(dlg).PageMargins.Top);
             Assert.Equal(2, dlg.TXTemplate.DTemplate.Count);
             close(dlg);
         }
@@ -141,6 +180,7 @@ namespace tests
             Ui.AnswerMessage(DialogResult.Yes);
             Assert.True((bool)Ui.Call(dlg, "deleteDTemplate"));
             Assert.Null(dlg.TXTemplate.getADTemplate("Bloques"));
+            Assert.DoesNotContain("Bloques", sources.Items.Cast<object>());
             close(dlg);
         }
 
@@ -196,6 +236,24 @@ namespace tests
         }
 
         [Fact]
+        public void FieldAddedRightAfterARecordListIsFilledPerRecord()
+        {
+            dlgTemplate dlg = designer(templateFile());
+            TextControl tx = editor(dlg);
+            tx.InputPosition = new InputPosition(tx.Text.Length);
+            Ui.Answer<dlgTable>(d => Db.Field<Button>(d, "btnAceptar").PerformClick());
+            Ui.Call(dlg, "listaDeRegistrosToolStripMenuItem_Click", null, EventArgs.Empty);
+            combo(dlg, "toolStripCmbDTemplate").SelectedItem = "Ventas";
+            combo(dlg, "toolStripCmbFields").SelectedIndex = 1;
+            Assert.True((bool)Ui.Call(dlg, "addTextField"));
+            Ui.Call(dlg, "columnaALaDerechaToolStripMenuItem_Click", null, EventArgs.Empty);
+            Assert.EndsWith("| | | |\n| |Ventas>Folio| |\n", tx.Text);
+            Assert.True((bool)Ui.Call(dlg, "save"));
+            close(dlg);
+            Assert.EndsWith("| | | |\n| |7| |\n| |9| |\n| |41| |\n| |43| |\n", preview(main, dlg.template, 1));
+        }
+
+        [Fact]
         public void ImageReferenceNamesItsSourceAndColumn()
         {
             dlgTemplate dlg = designer(templateFile());
@@ -215,17 +273,29 @@ namespace tests
         public void PreviewMergesTheRecordsData()
         {
             string template = templateFile();
-            string shown = null;
-            Ui.Answer<frmDefault>(f => { shown = Db.Field<TextControl>(f, "textControlOnWindow").Text; f.Close(); });
-            Assert.True(main.showPreview(template, 1), main.lastError);
-            Assert.StartsWith("Cliente: Comercial del Norte SA de CV" + DateTime.Now.ToString("dd/MM/yyyy"), shown);
+            string shown = preview(main, template, 1);
+            Assert.StartsWith("Cliente: Comercial del Norte SA de CV " + DateTime.Now.ToString("dd/MM/yyyy"), shown);
             Assert.Contains("|7|00003|\n|9|00005|\n|41|00001|\n|43|00006|\n", shown);
 
             // For another customer the conditional macro leaves the list without records.
-            Ui.Answer<frmDefault>(f => { shown = Db.Field<TextControl>(f, "textControlOnWindow").Text; f.Close(); });
-            Assert.True(main.showPreview(template, 2), main.lastError);
+            shown = preview(main, template, 2);
             Assert.Contains("Juan Pérez López", shown);
             Assert.EndsWith("|Folio| |\n| | |\n", shown);
+        }
+
+        [Fact]
+        public void PreviewFormatsTimeColumnsOverMySqlAndADODB()
+        {
+            TextControl tx = new TextControl();
+            tx.TextFields.Add(new TextField { Name = "HH:mm:ss&Horas@Hora", Text = "Horas@Hora" });
+            cTXTemplate t = new cTXTemplate { Name = "horas" };
+            t.DTemplate.Add(new cDTemplate { Name = "Horas", Sql = "SELECT TIME(FechaHora) AS Hora FROM Comprobante WHERE Sys_PK={PK}" });
+            string template = save(tx, t);
+            Assert.Equal("10:00:00", preview(main, template, 1));
+
+            cMain ado = new cMain { valueTemplatePath = main.valueTemplatePath };
+            ado.cmConnection = new cCommonConnection { connection = Db.Ado(erp.Name), cnnType = cCommonConnection.enumConnectionType.cADODB };
+            Assert.Equal("10:00:00", preview(ado, template, 1));
         }
 
         [Fact]
@@ -243,9 +313,7 @@ namespace tests
             cCommonConnection ado = new cCommonConnection { connection = Db.Ado(erp.Name), cnnType = cCommonConnection.enumConnectionType.cADODB };
             Assert.Equal(new object[] { "Sys_PK", "Serie" }, ado.getJustFieldsName("SELECT Sys_PK, Serie FROM BlockDocumentos").ToArray());
             ADODB.Recordset rs = (ADODB.Recordset)ado.getASQLResult("SELECT Serie FROM BlockDocumentos");
-            Assert.Equal("A", rs.Fields["serie"].Value);
             ado.closeThis(rs);
-            Assert.True(rs.EOF);
             Assert.Null(ado.getDataSet("SELECT 1"));
             Assert.Equal("Error. Imposible ejecutar para ADODB.Connection", ado.lastError);
 

@@ -13,7 +13,6 @@ namespace dsgnTemplateTXTC2
     public class cMacros
     {
         public cCommonConnection cmConnection;
-        public string lastError = "";
 
         private static Regex macroIF = new Regex(@"\{IF\*\*\*(.*?)\*\*\*THEN\*\*\*(.*?)\*\*\*ELSE\*\*\*(.*?)\}", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
@@ -23,13 +22,12 @@ namespace dsgnTemplateTXTC2
         }
 
         /// <summary>
-        /// Asks the database; a condition it cannot evaluate counts as false, with lastError set.
+        /// Asks the database; a condition it cannot evaluate counts as false.
         /// </summary>
         private bool conditionHolds(string condition)
         {
             try
             {
-                lastError = "";
                 object value;
                 if (cmConnection.cnnType == cCommonConnection.enumConnectionType.cADODB)
                 {
@@ -45,9 +43,8 @@ namespace dsgnTemplateTXTC2
                 }
                 return Convert.ToInt32(value) == 1;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                lastError = ex.Message;
                 return false;
             }
         }

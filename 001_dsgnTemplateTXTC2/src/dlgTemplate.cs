@@ -304,6 +304,7 @@ namespace dsgnTemplateTXTC2
                     // Returning straight after Remove keeps the foreach from advancing over a
                     // collection that was just changed, which would throw.
                     TXTemplate.DTemplate.Remove(dt);
+                    loadDTemplate();
                     return true;
                 }
             }

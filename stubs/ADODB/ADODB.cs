@@ -44,11 +44,6 @@ namespace ADODB
             cnn.Open();
         }
 
-        public void Close()
-        {
-            cnn.Close();
-        }
-
         /// <summary>
         /// Runs the statement. RecordsAffected is -1 for a query, whose rows come back in the
         /// recordset, and the number of rows changed otherwise.
@@ -175,10 +170,14 @@ namespace ADODB
             get { return column.ColumnName; }
         }
 
-        /// <summary>The current row's value, DBNull.Value for a NULL.</summary>
+        /// <summary>The current row's value, DBNull.Value for a NULL; a time, as ADO gives it, on 30/12/1899.</summary>
         public dynamic Value
         {
-            get { return rs.current(column); }
+            get
+            {
+                object value = rs.current(column);
+                return value is TimeSpan ? new DateTime(1899, 12, 30).Add((TimeSpan)value) : value;
+            }
         }
 
         public DataTypeEnum Type

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -116,7 +117,7 @@ namespace TXTextControl
         {
             if (item is string) return (string)item;
             if (item is TextField) return ((TextField)item).Text;
-            if (item is Image) return "[" + (((Image)item).Name ?? Path.GetFileName(((Image)item).FileName)) + "]";
+            if (item is Image) return "[" + (string.IsNullOrEmpty(((Image)item).Name) ? Path.GetFileName(((Image)item).FileName) : ((Image)item).Name) + "]";
             if (item is IEnumerable<object>)
             {
                 StringBuilder sb = new StringBuilder();
@@ -229,15 +230,23 @@ namespace TXTextControl
 
         /// <summary>
         /// Inserts at the input position: inside a table cell unless the item is a block (a table
-        /// or an image), which goes into the body after the table the position is in.
+        /// or an image), which goes into the body after the table the position is in. On a cell's
+        /// left border the item ends the cell before it (or starts the row), on a row's end it ends
+        /// the row's last cell.
         /// </summary>
         internal void insert(object item, bool block)
         {
             Segment s = segmentAt(inputPosition);
             List<object> container = body;
             int index = body.Count;
-            if (s != null && s.Table != null && (block || s.Container == null))
+            if (s != null && s.Table != null && block)
                 index = body.IndexOf(s.Table) + 1;
+            else if (s != null && s.Table != null && s.Container == null)
+            {
+                bool rowStart = s.Length == 1 && s.Column == 0;
+                container = s.Table.cells[s.Row][s.Length == 1 && !rowStart ? s.Column - 1 : s.Column];
+                index = rowStart ? 0 : container.Count;
+            }
             else if (s != null && s.Container != null)
             {
                 container = s.Container;
@@ -294,6 +303,14 @@ namespace TXTextControl
             using (MemoryStream ms = new MemoryStream(data))
                 doc.Load(ms);
             clearDocument();
+            string[] margins = doc.DocumentElement.GetAttribute("PageMargins").Split(';');
+            if (margins.Length == 4)
+            {
+                PageMargins.Top = double.Parse(margins[0], CultureInfo.InvariantCulture);
+                PageMargins.Bottom = double.Parse(margins[1], CultureInfo.InvariantCulture);
+                PageMargins.Left = double.Parse(margins[2], CultureInfo.InvariantCulture);
+                PageMargins.Right = double.Parse(margins[3], CultureInfo.InvariantCulture);
+            }
             readItems(doc.DocumentElement, body);
             changed();
         }
@@ -307,6 +324,8 @@ namespace TXTextControl
         {
             XmlDocument doc = new XmlDocument();
             doc.AppendChild(doc.CreateElement("TXDocument"));
+            doc.DocumentElement.SetAttribute("PageMargins", string.Format(CultureInfo.InvariantCulture, "{0};{1};{2};{3}",
+                PageMargins.Top, PageMargins.Bottom, PageMargins.Left, PageMargins.Right));
             writeItems(doc.DocumentElement, body);
             using (MemoryStream ms = new MemoryStream())
             {
@@ -339,6 +358,9 @@ namespace TXTextControl
                 if (o is string)
                 {
                     e = doc.CreateElement("Text");
+                    // xml:space keeps a run of spaces on load; an empty run goes without it, which
+                    // Mono's writer would indent.
+                    if ((string)o != "") e.SetAttribute("xml:space", "preserve");
                     e.InnerText = (string)o;
                 }
                 else if (o is TextField)

@@ -89,16 +89,14 @@ namespace TXTextControl
         private Table table;
         internal List<object> items;
 
-        internal TableCell(Table table, int row, int column, List<object> items)
+        internal TableCell(Table table, int row, List<object> items)
         {
             this.table = table;
             Row = row;
-            Column = column;
             this.items = items;
         }
 
         public int Row { get; private set; }
-        public int Column { get; private set; }
         public int Start { get { return table.owner.startOf(items); } }
 
         /// <summary>The cell's text; setting it replaces its fields and text.</summary>
@@ -111,7 +109,7 @@ namespace TXTextControl
                     if (o is TextField) ((TextField)o).owner = null;
                 items.Clear();
                 items.Add(value ?? "");
-                table.owner.Invalidate();
+                table.owner.changed();
             }
         }
     }
@@ -154,7 +152,7 @@ namespace TXTextControl
         /// <summary>row and column count from 1.</summary>
         public TableCell GetItem(int row, int column)
         {
-            return new TableCell(table, row, column, table.cells[row - 1][column - 1]);
+            return new TableCell(table, row, table.cells[row - 1][column - 1]);
         }
 
         public IEnumerator GetEnumerator()
@@ -178,7 +176,7 @@ namespace TXTextControl
             int row = table.owner.currentCell(table).Y + (position == TableAddPosition.After ? 1 : 0);
             for (int i = 0; i < count; i++)
                 table.cells.Insert(row, Table.newRow(table.cells[0].Count));
-            table.owner.Invalidate();
+            table.owner.changed();
             return true;
         }
 
@@ -186,7 +184,7 @@ namespace TXTextControl
         {
             if (table.cells.Count < 2) return false;
             table.cells.RemoveAt(table.owner.currentCell(table).Y);
-            table.owner.Invalidate();
+            table.owner.changed();
             return true;
         }
     }
@@ -203,7 +201,7 @@ namespace TXTextControl
             int column = table.owner.currentCell(table).X + (position == TableAddPosition.After ? 1 : 0);
             foreach (List<List<object>> row in table.cells)
                 row.Insert(column, new List<object>());
-            table.owner.Invalidate();
+            table.owner.changed();
             return true;
         }
 
@@ -213,7 +211,7 @@ namespace TXTextControl
             int column = table.owner.currentCell(table).X;
             foreach (List<List<object>> row in table.cells)
                 row.RemoveAt(column);
-            table.owner.Invalidate();
+            table.owner.changed();
             return true;
         }
     }
@@ -222,8 +220,6 @@ namespace TXTextControl
     {
         private TextControl owner;
         internal TextFieldCollection(TextControl owner) { this.owner = owner; }
-
-        public int Count { get { return owner.all<TextField>().Count; } }
 
         /// <summary>Inserts the field at the input position.</summary>
         public bool Add(TextField textField)
@@ -287,8 +283,6 @@ namespace TXTextControl
     {
         private TextControl owner;
         internal ImageCollection(TextControl owner) { this.owner = owner; }
-
-        public int Count { get { return owner.all<Image>().Count; } }
 
         public bool Add(Image image, Point location, ImageInsertionMode insertionMode)
         {
