@@ -172,7 +172,7 @@ namespace dsgnTemplateTXTC2
                     break;
             }
             if (value == null || value == DBNull.Value) return "";
-            if (value is TimeSpan) value = new DateTime(1899, 12, 30).Add((TimeSpan)value);
+            if (value is TimeSpan && format != "") value = new DateTime(1899, 12, 30).Add((TimeSpan)value);
             return format == "" ? value.ToString() : string.Format("{0:" + format + "}", value);
         }
 
