@@ -46,14 +46,23 @@ namespace examples
             return 0;
         }
     
-        // The designer on the template file (its folder is the template folder), or on a new one.
-        static int template(string file)
+        // The designer on the template file (its folder is the template folder), or on a new one,
+        // over a MySQL connection to the ERP's database, or over ADODB with "adodb".
+        static int template(string file, bool adodb)
         {
             dsgnTemplateTXTC2.cMain main = new dsgnTemplateTXTC2.cMain();
-            MySql.Data.MySqlClient.MySqlConnection cnn = new MySql.Data.MySqlClient.MySqlConnection(erpConnectionString());
-            cnn.Open();
-            main.cmConnection.connection = cnn;
-            main.cmConnection.cnnType = dsgnTemplateTXTC2.cCommonConnection.enumConnectionType.cMySQL;
+            if (adodb)
+            {
+                main.cmConnection.connection = erpConnection();
+                main.cmConnection.cnnType = dsgnTemplateTXTC2.cCommonConnection.enumConnectionType.cADODB;
+            }
+            else
+            {
+                MySql.Data.MySqlClient.MySqlConnection cnn = new MySql.Data.MySqlClient.MySqlConnection(erpConnectionString());
+                cnn.Open();
+                main.cmConnection.connection = cnn;
+                main.cmConnection.cnnType = dsgnTemplateTXTC2.cCommonConnection.enumConnectionType.cMySQL;
+            }
             main.valueTemplatePath = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(file == "" ? "." : file));
             if (file == "")
                 main.newTemplate();

@@ -16,7 +16,7 @@ namespace examples
                 case "mysql": return mysql();
                 case "cfd": return cfd(args.Length > 1 && args[1] == "cancel");
                 case "diot": return diot();
-                case "template": return template(args.Length > 1 ? args[1] : "");
+                case "template": return template(args.Length > 1 && args[1] != "adodb" ? args[1] : "", args[args.Length - 1] == "adodb");
             }
             Console.WriteLine("uso: examples <xpr|stamp|cancel|mysql|cfd|diot|template> ...");
             return 1;
