@@ -30,13 +30,8 @@ namespace tests
         /// <summary>Answers the next message box; the function returns its text.</summary>
         public static Func<string> AnswerMessage(DialogResult result)
         {
-            string text = null;
-            Answer(f => f.GetType().Name == "MessageBoxForm", f =>
-            {
-                text = Db.Field<string>(f, "msgbox_text");
-                f.DialogResult = result;
-            });
-            return () => text;
+            List<string> texts = AnswerMessages(result);
+            return () => texts.FirstOrDefault();
         }
 
         /// <summary>Answers the next message boxes in turn; the list gets their texts.</summary>
