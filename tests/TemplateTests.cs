@@ -106,9 +106,12 @@ namespace tests
             string file = templateFile();
             dlgTemplate dlg = designer(file);
             Ui.Call(dlg, "addSystemField", dlgTemplate.systemFields.cHora);
-            string image = Path.Combine(Path.GetTempPath(), Db.NewName("logo") + ".png");
+            string image = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Db.NewName("imagenes"))).FullName, "logo.png");
             new System.Drawing.Bitmap(4, 4).Save(image);
-            // Mono's file picker is answered as the user would: a file name, then Open.
+            // Mono's file picker is answered as the user would: a file name, then Open. It starts in
+            // a folder without images, whatever folder it remembers: answered while it makes the
+            // thumbnails of a folder's images, it never closes.
+            Db.Field<OpenFileDialog>(dlg, "openFileDialog").InitialDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Db.NewName("inicio"))).FullName;
             Ui.Answer(f => f.GetType().Name == "DialogForm", f =>
             {
                 CommonDialog picker = Db.Field<CommonDialog>(f, "owner");

@@ -488,6 +488,11 @@ namespace TXTextControl
             return true;
         }
 
+        protected override bool IsInputChar(char charCode)
+        {
+            return true;
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
