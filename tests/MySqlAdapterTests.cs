@@ -196,13 +196,15 @@ namespace tests
             a.nombre = "Ana María";
             Assert.True(a.isdirty);
             Assert.True(dm.save(a));
+            ((decimalField)a["credito"]).value = 20m;
+            Assert.True(dm.save(a), "a second save of the same entity");
             b.nombre = "Otra";
             Assert.False(dm.save(b));
 
             Cliente e = new Cliente();
             Assert.True(dm.load(e, "nombre='Ana María'"));
             Assert.Equal(c.sys_pk, e.sys_pk);
-            Assert.Equal(1, e.sys_recver);
+            Assert.Equal(2, e.sys_recver);
             Assert.False(dm.load(new Cliente(), 999999));
         }
 
@@ -235,6 +237,13 @@ namespace tests
             Assert.True(dm.load(r.partidas, loadLevel.All));
             Assert.Equal(2, r.partidas.Count());
             Assert.False(dm.load(new Partida(), quitada.sys_pk));
+
+            r.partidas.NewItem = null;
+            Assert.True(dm.load(r.partidas, loadLevel.All));
+            Assert.Equal(2, r.partidas.Count());
+            r.partidas.childsEntityType = "no_existe";
+            Assert.False(dm.load(r.partidas, loadLevel.All));
+            Assert.NotNull(db.Access.LastException.Exception);
         }
 
         [Fact]
@@ -277,6 +286,11 @@ namespace tests
             int lockid = dm.lockEntity("cliente", c.sys_pk);
             Assert.True(lockid > 0);
             Assert.True(dm.checkLock(lockid, "cliente"));
+            Cliente segundo = nuevoCliente("Segundo", 1m);
+            int lock2 = dm.lockEntity("cliente", segundo.sys_pk);
+            Assert.True(dm.checkLock(lock2, "cliente"));
+            segundo.nombre = "Con candado";
+            Assert.True(dm.save(segundo, lock2));
 
             Cliente otro = new Cliente();
             Assert.True(dm.load(otro, c.sys_pk));
@@ -329,12 +343,18 @@ namespace tests
             ren.add("nuevo", "Enrique");
             ren.add("pk", c.sys_pk);
             Assert.Equal(1, q.execute("renombrar", ren));
+            Parameters nulo = new Parameters();
+            nulo.add("nuevo", null);
+            nulo.add("pk", c.sys_pk);
+            Assert.Equal(1, q.execute("renombrar", nulo));
+            Assert.Equal(DBNull.Value, sql(db.Name, "SELECT nombre FROM cliente WHERE sys_pk=" + c.sys_pk).Rows[0][0]);
 
             Assert.Equal(0, q.scalar("no_existe", pars));
             Assert.Null(db.Access.LastException.Exception);
-            Parameters mala = new Parameters();
-            mala.add("patron", new object());
-            Assert.Equal(0, q.execute("clientes", mala));
+            Parameters guid = new Parameters();
+            guid.add("nuevo", Guid.Empty);
+            guid.add("pk", c.sys_pk);
+            Assert.Equal(1, q.execute("renombrar", guid));
         }
     }
 }

@@ -138,7 +138,7 @@ namespace talnoza.Data.MySqlAdapter
             }
             catch (System.Exception e)
             {
-                pLastException.Exception = null;
+                pLastException.Exception = e;
                 return false;
             }
             oCmd.CommandText = @"INSERT INTO sys_session (sys_guid,sys_dtcreated,sys_timestamp,sys_recver,iuser,clientinfo) 
@@ -171,7 +171,7 @@ namespace talnoza.Data.MySqlAdapter
             }
             catch (System.Exception e)
             {
-                pLastException.Exception = null;
+                pLastException.Exception = e;
                 return false;
             }
 
@@ -231,7 +231,7 @@ namespace talnoza.Data.MySqlAdapter
             }
             catch (Exception e)
             {
-                pLastException.Exception = null;
+                pLastException.Exception = e;
                 return false;
             }
             return true;
@@ -257,7 +257,7 @@ namespace talnoza.Data.MySqlAdapter
             }
             catch (Exception e)
             {
-                pLastException.Exception = null;
+                pLastException.Exception = e;
                 return false;
             }
             pSession.LastPing = DateTime.Now;

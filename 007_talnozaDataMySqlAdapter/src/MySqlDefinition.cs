@@ -255,7 +255,7 @@ namespace talnoza.Data.MySqlAdapter
                 cmd.ExecuteNonQuery();
                 // sitem references itself through itemparent. The column is nullable, so items
                 // with no parent are allowed.
-                cmd.CommandText = "ALTER TABLE sitem ADD CONSTRAINT RLSItemItemParent_SItemSys_PK FOREIGN KEY  (itemparent ) REFERENCES SItem(sys_pk);";
+                cmd.CommandText = "ALTER TABLE sitem ADD CONSTRAINT RLSItemItemParent_SItemSys_PK FOREIGN KEY  (itemparent ) REFERENCES sitem(sys_pk);";
                 cmd.ExecuteNonQuery();
                 // user_usergroup_ is the many-to-many link between tuser (users) and usergroup
                 // (groups).
@@ -272,7 +272,7 @@ namespace talnoza.Data.MySqlAdapter
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = "Create view qryUserProfile AS SELECT TUser.UserID, Profile.Item, SItem.Description, SItem.ItemID FROM SItem INNER JOIN (TUser INNER JOIN (User_UserGroup_ INNER JOIN Profile ON User_UserGroup_.Groups=Profile.UserGroup) ON TUser.Sys_PK=User_UserGroup_.Users) ON SItem.Sys_PK=Profile.Item GROUP BY TUser.UserID, Profile.Item, SItem.Description, SItem.ItemID;".ToLower();
                 cmd.ExecuteNonQuery();
-                cmd.CommandText = "Create view qryUsersByGroup AS SELECT TUser.UserID, TUser.UserName, TUser.PWD, TUser.Message, TUser.Locked, TUser.Notes, UserGroup.GroupID FROM TUser INNER JOIN (UserGroup INNER JOIN User_UserGroup_ ON UserGroup.Sys_PK=User_UserGroup_.Groups) ON TUser.Sys_PK=User_UserGroup_.Users;";
+                cmd.CommandText = "Create view qryUsersByGroup AS SELECT TUser.UserID, TUser.UserName, TUser.PWD, TUser.Message, TUser.Locked, TUser.Notes, UserGroup.GroupID FROM TUser INNER JOIN (UserGroup INNER JOIN User_UserGroup_ ON UserGroup.Sys_PK=User_UserGroup_.Groups) ON TUser.Sys_PK=User_UserGroup_.Users;".ToLower();
                 cmd.ExecuteNonQuery();
 
                 // create entry meta points table

@@ -108,6 +108,7 @@ namespace talnoza.Data.MySqlAdapter
 		
 		private string getTableName(Childs col)
 		{
+			if(col.NewItem==null) return col.childsEntityType;
 			try
 			{
 				return (col.NewItem() as Entity).table;
@@ -131,6 +132,7 @@ namespace talnoza.Data.MySqlAdapter
 			sql = "SELECT * FROM "+getTableName(col)+" WHERE "+col.childsEntityFKey+"="+col.parent.sys_pk.ToString()+";";
 
 			MySqlDataReader reader = getReader(sql);
+			if(reader==null) return false;
 			while(reader.Read())
 			{
 				Object obj;
@@ -187,11 +189,19 @@ namespace talnoza.Data.MySqlAdapter
 
 				
 			/* move to load recognized fields */
-			if( !loadFromReader(entidad, reader))
+			try
+			{
+				if( !loadFromReader(entidad, reader))
+				{
+					closeReader(reader);
+					return false;
+				}
+			}
+			catch(Exception err)
 			{
 				closeReader(reader);
+				ThisAccess.LastException.Exception = err;
 				return false;
-
 			}
 			closeReader(reader);
 
@@ -660,6 +670,7 @@ namespace talnoza.Data.MySqlAdapter
 				else
 				{
 					if(cmd.ExecuteNonQuery()==0) {ThisAccess.LastException.Exception=null;return false;}
+					entidad.setControlFields(entidad.sys_pk,entidad.sys_guid,entidad.sys_dtcreated,entidad.sys_timestamp,entidad.sys_recver+1,entidad.sys_lock,entidad.sys_deleted);
 				}
 
 			}
@@ -717,7 +728,7 @@ namespace talnoza.Data.MySqlAdapter
 			cmd.Parameters.Clear();
 
   			cmd.CommandText = "SELECT sys_lockinfo.sys_pk FROM  sys_lockinfo INNER JOIN sys_session ON sys_lockinfo.sys_token=sys_session.sys_pk WHERE sys_table="+Convert.ToInt32(tableid).ToString()+
-				" AND sys_session.sys_guid=@token AND (sys_session.sys_deleted) IS NULL AND sys_lockinfo.sys_active=1;";
+				" AND sys_lockinfo.sys_pk="+lockid.ToString()+" AND sys_session.sys_guid=@token AND (sys_session.sys_deleted) IS NULL AND sys_lockinfo.sys_active=1;";
 			cmd.Parameters.AddWithValue("@token",ThisAccess.Session.Token);
 			try
 			{
@@ -739,9 +750,9 @@ namespace talnoza.Data.MySqlAdapter
 
   			return true;
 			}
-			catch(Exception)
+			catch(Exception err)
 			{
-				ThisAccess.LastException.Exception=null;
+				ThisAccess.LastException.Exception=err;
 				return false; 
 			}
 		}
@@ -1072,7 +1083,7 @@ namespace talnoza.Data.MySqlAdapter
 	    		if(sysLockInfoID==null) {ThisAccess.LastException.Exception=null;if(needtocommitlocal) rollback();return 0;}
 
 
-	    		cmd.CommandText = "UPDATE "+tablename+" SET sys_lock="+Convert.ToInt32(sysLockInfoID).ToString() +" WHERE IFNULL(sys_lock,1)=1 AND  sys_pk="+sys_pk.ToString()+";";
+	    		cmd.CommandText = "UPDATE "+tablename+" SET sys_lock="+Convert.ToInt32(sysLockInfoID).ToString() +" WHERE (sys_lock) IS NULL AND  sys_pk="+sys_pk.ToString()+";";
 
 				if(cmd.ExecuteNonQuery()!=1) 
 				{
@@ -1115,6 +1126,7 @@ namespace talnoza.Data.MySqlAdapter
 			MySqlDataReader reader = getReader(sql);
 
    		    	// get first row
+			if(reader==null) return false;
 			if(!reader.HasRows) {closeReader(reader);ThisAccess.LastException.Exception=null;return false;}
 	    		reader.Read();
 	    		tableName = reader.GetString(0);

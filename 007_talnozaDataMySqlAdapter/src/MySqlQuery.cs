@@ -30,7 +30,7 @@ namespace talnoza.Data.MySqlAdapter
         public Object rowset(string idcmd,Parameters pars)
         {
             MySqlCommand dc = preparecommand(idcmd, pars);
-            if (dc == null) return 0;            
+            if (dc == null) return null;            
             try
             {
                 return dc.ExecuteReader();
@@ -44,7 +44,7 @@ namespace talnoza.Data.MySqlAdapter
         public Object dataset(string idcmd,Parameters pars)
         {
             MySqlCommand dc = preparecommand(idcmd,pars);
-            if (dc == null) return 0;
+            if (dc == null) return null;
             try
             {
                 MySqlDataAdapter ada = new MySqlDataAdapter(dc);
@@ -63,7 +63,7 @@ namespace talnoza.Data.MySqlAdapter
         public Object datatable(string idcmd, Parameters pars)
         {
             MySqlCommand dc = preparecommand(idcmd, pars);
-            if (dc == null) return 0;
+            if (dc == null) return null;
             try
             {
                 MySqlDataAdapter ada = new MySqlDataAdapter(dc);
@@ -108,7 +108,7 @@ namespace talnoza.Data.MySqlAdapter
             {
                 foreach (KeyValuePair<string, object> p in pcol)
                 { 
-                    switch (p.Value.GetType().Name.ToLower())
+                    switch (p.Value == null ? "" : p.Value.GetType().Name.ToLower())
                     {
                         case "string":
                             if (dc.CommandText.Contains("@{" + p.Key + "}"))
@@ -136,6 +136,7 @@ namespace talnoza.Data.MySqlAdapter
                             {
                                 dc.Parameters.Add(p.Key, MySqlDbType.VarBinary, ((byte[])p.Value).Length).Value = (byte[])p.Value;
                             }
+                            else dc.Parameters.Add(p.Key, MySqlDbType.UByte).Value = (byte)p.Value;
                             break;
                         case "bool":
                         case "boolean":
@@ -156,8 +157,8 @@ namespace talnoza.Data.MySqlAdapter
                             dc.Parameters.Add(p.Key, MySqlDbType.Double).Value = (double)p.Value;
                             break;
                         default:
-                            ThisAccess.LastException.Exception = null;
-                            return null;
+                            dc.Parameters.AddWithValue(p.Key, p.Value ?? DBNull.Value);
+                            break;
                     }
                 }
             }
