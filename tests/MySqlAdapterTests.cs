@@ -349,7 +349,7 @@ namespace tests
             Assert.Equal(1, q.execute("renombrar", nulo));
             Assert.Equal(DBNull.Value, sql(db.Name, "SELECT nombre FROM cliente WHERE sys_pk=" + c.sys_pk).Rows[0][0]);
 
-            Assert.Equal(0, q.scalar("no_existe", pars));
+            Assert.Null(q.scalar("no_existe", pars));
             Assert.Null(db.Access.LastException.Exception);
             Parameters guid = new Parameters();
             guid.add("nuevo", Guid.Empty);

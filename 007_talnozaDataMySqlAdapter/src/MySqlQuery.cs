@@ -16,7 +16,7 @@ namespace talnoza.Data.MySqlAdapter
         public Object scalar(string idcmd,Parameters pars)
         {
             MySqlCommand dc = preparecommand(idcmd, pars);
-            if (dc == null) return 0;
+            if (dc == null) return null;
             try
             {
                 return dc.ExecuteScalar();
@@ -82,7 +82,7 @@ namespace talnoza.Data.MySqlAdapter
         public int execute(string idcmd,Parameters pcol)
         {
             MySqlCommand dc = preparecommand(idcmd, pcol);
-            if (dc == null) return 0; 
+            if (dc == null) return -1; 
             try
             {
                 return dc.ExecuteNonQuery();
