@@ -175,13 +175,21 @@ namespace talnoza.Data.MSAccessAdapter
             }
             catch (Exception ex)
             {
-                pLastException.Exception = null;
+                pLastException.Exception = ex;
                 return false;
             }
             cmd.CommandText = "INSERT INTO sys_session (sys_guid,sys_dtcreated,sys_timestamp,sys_recver,iuser,clientinfo) \r\n"
                                 + "                                VALUES('" + token + "',NOW(),NOW(),0," + ikey.ToString() + ",?);";
             cmd.Parameters.AddWithValue("?", ip);
-            cmd.ExecuteNonQuery();
+            try
+            {
+                cmd.ExecuteNonQuery();
+            }
+            catch (Exception ex)
+            {
+                pLastException.Exception = ex;
+                return false;
+            }
             cmd.Parameters.Clear();
             cmd.CommandText = "SELECT * FROM sys_session where sys_guid='" + token + "';";
             try
@@ -208,7 +216,7 @@ namespace talnoza.Data.MSAccessAdapter
             }
             catch (Exception ex)
             {
-                pLastException.Exception = null;
+                pLastException.Exception = ex;
                 return false;
             }
         }
@@ -264,7 +272,7 @@ namespace talnoza.Data.MSAccessAdapter
                 }
                 catch (Exception ex)
                 {
-                    pLastException.Exception = null;
+                    pLastException.Exception = ex;
                     return false;
                 }
             }
@@ -292,7 +300,7 @@ namespace talnoza.Data.MSAccessAdapter
                 }
                 catch (Exception ex)
                 {
-                    pLastException.Exception = null;
+                    pLastException.Exception = ex;
                     return false;
                 }
             }
@@ -303,7 +311,8 @@ namespace talnoza.Data.MSAccessAdapter
         {
             try
             {
-                pEngine.connection = new OleDbConnection(pEngine.Provider + pEngine.DataSource);
+                pEngine.connection.Close();
+                pEngine.connection = new OleDbConnection(new OleDbConnectionStringBuilder(pEngine.StringParameters ?? "") { Provider = pEngine.Provider, DataSource = pEngine.DataSource }.ConnectionString);
                 pEngine.connection.Open();
             }
             catch (Exception ex)

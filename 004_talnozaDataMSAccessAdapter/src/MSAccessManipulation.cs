@@ -74,6 +74,7 @@ namespace talnoza.Data.MSAccessAdapter
         }
         private string getTableName(talnoza.Data.DataModel.Childs col)
         {
+            if (col.NewItem == null) return col.childsEntityType;
             try {
                 return ((Entity)col.NewItem()).table;
             } catch (Exception)
@@ -90,6 +91,7 @@ namespace talnoza.Data.MSAccessAdapter
             OleDbDataReader reader;
             strsql = "SELECT * FROM " + getTableName(col) + " WHERE " + col.childsEntityFKey + "=" + col.parent.sys_pk.ToString() + ";";
             reader = getReader(strsql);
+            if (reader == null) return false;
             while (reader.Read())
             {
                 
@@ -136,9 +138,18 @@ namespace talnoza.Data.MSAccessAdapter
                 closeReader(reader);
                 return false;
             }
-            if (!loadFromReader(entidad, reader))
+            try
+            {
+                if (!loadFromReader(entidad, reader))
+                {
+                    closeReader(reader);
+                    return false;
+                }
+            }
+            catch (Exception E)
             {
                 closeReader(reader);
+                ThisAccess.LastException.Exception = E;
                 return false;
             }
             closeReader(reader);
@@ -277,7 +288,7 @@ namespace talnoza.Data.MSAccessAdapter
                             //Mapeo de los tipos
                             switch (((OleDbType)schema.Rows[i]["ProviderType"]).ToString().ToLower())
                             {
-                                case "varchar":
+                                case "varchar": case "varwchar": case "wchar":
                                     stringField vc = entidad.addField(fieldTypes.String, fieldName, (bool)schema.Rows[i]["AllowDBNull"], false) as stringField;
                                     vc.size = (Int32)schema.Rows[i]["ColumnSize"];
                                     break;
@@ -289,7 +300,7 @@ namespace talnoza.Data.MSAccessAdapter
                                 case "smallint":
                                     entidad.addField(fieldTypes.Short, fieldName, (bool)schema.Rows[i]["AllowDBNull"], false);
                                     break;
-                                case "int":
+                                case "int": case "integer":
                                     entidad.addField(fieldTypes.Int, fieldName, (bool)schema.Rows[i]["AllowDBNull"], false);
                                     break;
                                 case "bigint":
@@ -297,10 +308,10 @@ namespace talnoza.Data.MSAccessAdapter
                                     break;
                                 case "decimal":
                                     decimalField df = entidad.addField(fieldTypes.Decimal, fieldName, (bool)schema.Rows[i]["AllowDBNull"], false) as decimalField;
-                                    df.precision = (byte)schema.Rows[i]["NumericPrecision"];
-                                    df.scale = (byte)schema.Rows[i]["NumericScale"];
+                                    df.precision = Convert.ToByte(schema.Rows[i]["NumericPrecision"]);
+                                    df.scale = Convert.ToByte(schema.Rows[i]["NumericScale"]);
                                     break;
-                                case "bit":
+                                case "bit": case "boolean":
                                     entidad.addField(fieldTypes.Bool, fieldName, (bool)schema.Rows[i]["AllowDBNull"], false);
                                     break;
                                 case "datetime":
@@ -327,15 +338,14 @@ namespace talnoza.Data.MSAccessAdapter
                                     break;
                                 case "numeric":
                                     decimalField nf = entidad.addField(fieldTypes.Decimal, fieldName, (bool)schema.Rows[i]["AllowDBNull"], false) as decimalField;
-                                    nf.precision = (byte)schema.Rows[i]["NumericPrecision"];
-                                    nf.scale = (byte)schema.Rows[i]["NumericScale"];
+                                    nf.precision = Convert.ToByte(schema.Rows[i]["NumericPrecision"]);
+                                    nf.scale = Convert.ToByte(schema.Rows[i]["NumericScale"]);
                                     break; 
                                 case "byte":
                                 case "tinyint":
                                     entidad.addField(fieldTypes.Short, fieldName, (bool)schema.Rows[i]["AllowDBNull"], false);
                                     break;
                             }
-                            fieldName = "";
                         }
                         if (entidad.FieldExists(fieldName))
                         {
@@ -562,6 +572,7 @@ namespace talnoza.Data.MSAccessAdapter
                         ThisAccess.LastException.Exception = null;
                         return false;
                     }
+                    entidad.setControlFields(entidad.sys_pk, entidad.sys_guid, entidad.sys_dtcreated, entidad.sys_timestamp, entidad.sys_recver + 1, entidad.sys_lock, entidad.sys_deleted);
                 }
             }
             catch (Exception E)
@@ -605,7 +616,7 @@ namespace talnoza.Data.MSAccessAdapter
             }
             cmd.Connection = ThisAccess.DBEngine.ADONetConnection;
             cmd.Parameters.Clear();
-            cmd.CommandText = "SELECT sys_lockinfo.sys_pk FROM  sys_lockinfo INNER JOIN sys_session ON sys_lockinfo.sys_token=sys_session.sys_pk WHERE sys_table=" + Convert.ToInt32(res).ToString() + " AND sys_session.sys_guid=? AND (sys_session.sys_deleted) IS NULL AND sys_lockinfo.sys_active=-1;";
+            cmd.CommandText = "SELECT sys_lockinfo.sys_pk FROM  sys_lockinfo INNER JOIN sys_session ON sys_lockinfo.sys_token=sys_session.sys_pk WHERE sys_table=" + Convert.ToInt32(res).ToString() + " AND sys_lockinfo.sys_pk=" + lockid.ToString() + " AND sys_session.sys_guid=? AND (sys_session.sys_deleted) IS NULL AND sys_lockinfo.sys_active=-1;";
             cmd.Parameters.AddWithValue("@token", ThisAccess.Session.Token ?? "");
             try
             {
@@ -624,7 +635,7 @@ namespace talnoza.Data.MSAccessAdapter
             }
             catch (Exception E)
             {
-                ThisAccess.LastException.Exception = null;
+                ThisAccess.LastException.Exception = E;
                 return false;
             }
         }
@@ -773,7 +784,7 @@ namespace talnoza.Data.MSAccessAdapter
             Boolean first = true;
             foreach (IField f in entidad)
             {
-                if (f.isdirty && f.type != fieldTypes.Childs)
+                if ((f.isdirty || (f.required && entidad.LoadLevel == loadLevel.Nothiing)) && f.type != fieldTypes.Childs)
                 {
                     result = result + ", " + f.field;
                 }
@@ -910,7 +921,7 @@ namespace talnoza.Data.MSAccessAdapter
                     return 0;
                 }
                 cmd.CommandText = "UPDATE " + tablename + " SET sys_lock=" + Convert.ToInt32(pkId).ToString() + " " +
-                    "WHERE IIF(sys_lock IS NULL,1,sys_lock)=1 AND  sys_pk=" + sys_pk.ToString();
+                    "WHERE (sys_lock) IS NULL AND  sys_pk=" + sys_pk.ToString();
                 if (cmd.ExecuteNonQuery() != 1)
                 {
                     if (localTrans) rollback();
@@ -939,14 +950,18 @@ namespace talnoza.Data.MSAccessAdapter
             int sys_pk;
             OleDbCommand cmd;
             OleDbDataReader reader = getReader("SELECT sys_catalog.objectname, sys_lockinfo.sys_row FROM sys_lockinfo INNER JOIN sys_catalog ON sys_lockinfo.sys_table=sys_catalog.sys_pk WHERE sys_lockinfo.sys_token=" + ThisAccess.Session.TokenKey.ToString() + " AND sys_lockinfo.sys_pk=" + lockID.ToString());
+            if (reader == null)
+                return false;
             if (!reader.HasRows)
             {
+                closeReader(reader);
                 ThisAccess.LastException.Exception = null;
                 return false;
             }
             reader.Read();
             tablename = reader.GetString(0);
             sys_pk = reader.GetInt32(1);
+            closeReader(reader);
 
             strsql = "UPDATE " + tablename + " SET sys_lock=NULL WHERE sys_pk=" + sys_pk.ToString() + " AND sys_lock=" + lockID.ToString();
             try

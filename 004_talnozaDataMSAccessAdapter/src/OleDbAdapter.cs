@@ -20,7 +20,7 @@ namespace talnoza.Data.MSAccessAdapter
             ADOX.Catalog cat = new ADOX.Catalog();
             try
             {
-                cat.Create(ThisAccess.DBEngine.Provider + ThisAccess.DBEngine.DataSource);
+                cat.Create(new OleDbConnectionStringBuilder { Provider = ThisAccess.DBEngine.Provider, DataSource = ThisAccess.DBEngine.DataSource }.ConnectionString);
             }
             catch (Exception ex)
             {
@@ -366,7 +366,7 @@ namespace talnoza.Data.MSAccessAdapter
                     if (((stringFieldDef)fld).size <= 255)
                         sqlfieldlist = sqlfieldlist + " VARCHAR (" + ((stringFieldDef)fld).size + ") ";
                     else
-                        sqlfieldlist += " nvarchar ";
+                        sqlfieldlist += " MEMO ";
                 }
                 if (fld.GetType().Name == "binaryFieldDef" || fld.GetType().Name == "binaryField")
                 {
@@ -528,7 +528,7 @@ namespace talnoza.Data.MSAccessAdapter
         public object scalar(string idcmd, Parameters pars)
         {
             OleDbCommand cmd = preparecommand(idcmd, pars);
-            if (cmd == null) return 0;
+            if (cmd == null) return null;
 
             try
             {
@@ -544,7 +544,7 @@ namespace talnoza.Data.MSAccessAdapter
         public object rowset(string idcmd, Parameters pars)
         {
             OleDbCommand cmd = preparecommand(idcmd, pars);
-            if (cmd == null) return 0;
+            if (cmd == null) return null;
             try
             {
                 return cmd.ExecuteReader();
@@ -559,7 +559,7 @@ namespace talnoza.Data.MSAccessAdapter
         public object dataset(string idcmd, Parameters pars)
         {
             OleDbCommand cmd = preparecommand(idcmd, pars);
-            if (cmd == null) return 0;
+            if (cmd == null) return null;
 
             try
             {
@@ -581,7 +581,7 @@ namespace talnoza.Data.MSAccessAdapter
         public object datatable(string idcmd, Parameters pars)
         {
             OleDbCommand cmd = preparecommand(idcmd, pars);
-            if (cmd == null) return 0;
+            if (cmd == null) return null;
             try
             {
                 OleDbDataAdapter sda = new OleDbDataAdapter(cmd);
@@ -601,7 +601,7 @@ namespace talnoza.Data.MSAccessAdapter
         public int execute(string idcmd, Parameters pcol)
         {
             OleDbCommand cmd = preparecommand(idcmd, pcol);
-            if (cmd == null) return 0;
+            if (cmd == null) return -1;
 
             try
             {
@@ -631,7 +631,7 @@ namespace talnoza.Data.MSAccessAdapter
             {
                 foreach (System.Collections.Generic.KeyValuePair<string, object> par in pcol)
                 {
-                    switch (par.Value.GetType().Name.ToLower())
+                    switch (par.Value == null ? "" : par.Value.GetType().Name.ToLower())
                     {
                         case "string":
                             if (cmd.CommandText.Contains("@{" + par.Key + "}"))
@@ -655,12 +655,15 @@ namespace talnoza.Data.MSAccessAdapter
                             cmd.Parameters.Add(par.Key, OleDbType.BigInt).Value = (long)par.Value;
                             break;
                         case "byte":
+                        case "byte[]":
                             if (par.Value.GetType().IsArray)
                             {
                                 cmd.Parameters.Add(par.Key, OleDbType.VarBinary, ((byte[])par.Value).Length).Value = (byte[])par.Value;
                             }
+                            else cmd.Parameters.Add(par.Key, OleDbType.UnsignedTinyInt).Value = (byte)par.Value;
                             break;
                         case "bool":
+                        case "boolean":
                             cmd.Parameters.Add(par.Key, OleDbType.Boolean).Value = (bool)par.Value;
                             break;
                         case "datetime":
@@ -670,14 +673,15 @@ namespace talnoza.Data.MSAccessAdapter
                             cmd.Parameters.Add(par.Key, OleDbType.Decimal).Value = (decimal)par.Value;
                             break;
                         case "float":
+                        case "single":
                             cmd.Parameters.Add(par.Key, OleDbType.Single).Value = (float)par.Value;
                             break;
                         case "double":
                             cmd.Parameters.Add(par.Key, OleDbType.Double).Value = (double)par.Value;
                             break;
                         default:
-                            ThisAccess.LastException.Exception = null;
-                            return null;
+                            cmd.Parameters.AddWithValue(par.Key, par.Value ?? DBNull.Value);
+                            break;
                     }
                 }
             }
