@@ -97,6 +97,9 @@ namespace tests
             Assert.Equal(4, Db.Field<int>(dlg, "last_idTableRecordList"));
             Assert.Equal(new object[] { "Cliente", "Ventas" }, combo(dlg, "toolStripCmbDTemplate").Items.Cast<object>());
             Assert.Equal(new[] { "NombreFiscal", "RFC" }, combo(dlg, "toolStripCmbFields").Items.Cast<object>().Select(o => o.ToString()));
+            editor(dlg).InputPosition = new InputPosition(0);
+            Ui.Call(editor(dlg), "OnKeyPress", new KeyPressEventArgs('A'));
+            Assert.StartsWith("ACliente: ", editor(dlg).Text);
             close(dlg);
         }
 
@@ -136,6 +139,10 @@ namespace tests
             Assert.Equal(50, editor(dlg).PageMargins.Top);
             Assert.Equal(2, dlg.TXTemplate.DTemplate.Count);
             close(dlg);
+
+            cTXTemplate empty = new cTXTemplate { Name = "vacía" };
+            Assert.False(empty.save(Path.Combine(Path.GetTempPath(), Db.NewName("vacia") + ".txf")));
+            Assert.NotEqual("", empty.lastError);
         }
 
         [Fact]

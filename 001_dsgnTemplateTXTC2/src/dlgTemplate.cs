@@ -66,8 +66,8 @@ namespace dsgnTemplateTXTC2
             textControl.VerticalRulerBar = this.rulerBar2;
             textControl.StatusBar = this.statusBar1;
             // Applied before the template content is loaded, so the loaded document opens with the
-            // ReadAndSelect edit mode already set.
-            textControl.EditMode = TXTextControl.EditMode.ReadAndSelect;
+            // Edit mode already set and its text can be written.
+            textControl.EditMode = TXTextControl.EditMode.Edit;
             
             editTemplate();
             loadDTemplate();
@@ -818,6 +818,7 @@ namespace dsgnTemplateTXTC2
                 }
                 this.template = openFileDialog.FileName;
                 this.TXTemplate = new cTXTemplate();
+                last_idTableRecordList = 0;
                 editTemplate();
                 loadDTemplate();
             }

@@ -26,8 +26,8 @@ namespace dsgnTemplateTXTC2
 {
     #region cTXTemplate: Plantilla
     /// <summary>
-    /// loadXML adds the commands it reads to DTemplate without clearing it first, so commands
-    /// already in the list stay in front of the loaded ones.
+    /// loadXML clears DTemplate before adding the commands it reads, so only the loaded file's
+    /// commands remain.
     /// </summary>
     public class cTXTemplate
     {
@@ -54,12 +54,14 @@ namespace dsgnTemplateTXTC2
         /// </summary>
         public string currFileName = "";
         /// <summary>
-        /// Exceptions from XmlDocument.Save are not caught here; the result is whether a file
-        /// exists at fileName after the write.
+        /// Exceptions from XmlDocument.Save are not caught here; the result is false when
+        /// getDocument fails (lastError holds why), else whether a file exists at fileName after
+        /// the write.
         /// </summary>
         public bool save(string fileName)
         {
             System.Xml.XmlDocument document = getDocument();
+            if (document == null) return false;
             document.Save(fileName);
             if (System.IO.File.Exists(fileName))
                 return true;
@@ -150,6 +152,7 @@ namespace dsgnTemplateTXTC2
                 this.Name = fromUTF8(root.Attributes.GetNamedItem("Name").Value);
 
                 System.Xml.XmlNode childs = getElement("Commands", root.ChildNodes);
+                DTemplate.Clear();
                 // Every child node of Commands is read as a command, whatever its element name,
                 // and each must carry Name and Sql attributes.
                 foreach (System.Xml.XmlNode node in childs.ChildNodes)
@@ -929,12 +932,13 @@ this.textControlOnWindow.Location=new System.Drawing.Point(25, 50);
         {
             try
             {
-                // The file name without its extension is passed as the document name; failures are
-                // ignored.
+                // The file name without its extension is passed as the document name; a failure is
+                // shown to the user.
                 this.textControlOnWindow.Print(System.IO.Path.GetFileNameWithoutExtension(fileName));
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Visualización", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
@@ -942,11 +946,12 @@ this.textControlOnWindow.Location=new System.Drawing.Point(25, 50);
         {
             try
             {
-                // Any exception from saving is swallowed, so the user gets no error message.
+                // An exception from saving is shown to the user.
                 this.textControlOnWindow.Save();
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Visualización", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
         }
 
