@@ -10,9 +10,11 @@ namespace tests
     public class DiotTests : IClassFixture<ErpDatabase>
     {
         cMain main = new cMain();
+        ErpDatabase erp;
 
         public DiotTests(ErpDatabase erp)
         {
+            this.erp = erp;
             main.setObjects(new EDOFx.EDO_Fx { ADOCnn = Db.Ado(erp.Name) });
         }
 
@@ -42,6 +44,17 @@ namespace tests
             Assert.Equal("1000", rows[3][7]);
             Assert.Equal(4, rows.Count);
             Assert.Equal("El elemento RFC para el tipo de proveedor nacional es obligatorio.", main.lastErrorDescription);
+
+            // May: two cash purchases of one supplier with withheld IVA, the second with two lines,
+            // the first with two other purchases applied to it.
+            Db.Scalar(erp.Name, "INSERT INTO MovCaja VALUES (10, '2025-05-05', -1160), (11, '2025-05-06', -580);"
+                + "INSERT INTO Compra VALUES (10, 1000, 160, 0, 0, 0, 0, 0, 10, NULL, 1, 2, NULL, NULL), (11, 500, 80, 0, 0, 0, 0, 0, 11, NULL, 1, 2, NULL, NULL),"
+                + " (12, 100, 0, 0, 0, 0, 0, 0, NULL, NULL, 1, 2, 10, 1), (13, 100, 0, 0, 0, 0, 0, 0, NULL, NULL, 1, 2, 10, 1);"
+                + "INSERT INTO ut_diot VALUES (20, NULL, 10, 10, 0), (21, NULL, 11, 5, 0);"
+                + "INSERT INTO DDiot VALUES (20, 20, 1000, 1, 1, 0), (21, 21, 500, 1, 1, 0), (22, 21, 80, 3, 1, 0);");
+            Assert.True(main.generarDIOT(2025, 4), main.lastErrorDescription);
+            string[] mayo = Db.Field<List<string[]>>(main, "listaElementos").Single();
+            Assert.Equal(new[] { "04", "85", "SFR020202CD2", "1500", "80", "15" }, mayo.Take(3).Concat(new[] { mayo[7], mayo[19], mayo[20] }));
         }
 
         frmBrowser showMarch2025()
@@ -71,23 +84,37 @@ namespace tests
         public void ExportarWritesTheBatchFile()
         {
             frmBrowser browser = showMarch2025();
+            DataGridView grid = Db.Field<DataGridView>(browser, "DGrid");
+            // Type cells as a table read from elsewhere holds them: equal text, other strings.
+            foreach (DataGridViewRow r in grid.Rows)
+                r.Cells[0].Value = new string(((string)r.Cells[0].Value).ToCharArray());
+            // Without the nationality of the foreign supplier the export stops with a message.
+            var message = Ui.AnswerMessage(DialogResult.OK);
+            exportar(browser);
+            Assert.StartsWith("Cuando el proveedor es extranjero", message());
             // The nationality of a foreign supplier is typed in the grid before exporting.
-            Db.Field<DataGridView>(browser, "DGrid").Rows[0].Cells[6].Value = "Estadounidense";
-            string folder = Path.Combine(Path.GetTempPath(), Db.NewName("diot"));
-            Directory.CreateDirectory(folder);
-            // The folder picker of Exportar is answered as the user would: a folder, then OK.
-            Ui.Answer(f => f.GetType().Name == "DialogForm", f =>
-            {
-                ((FolderBrowserDialog)Db.Field<CommonDialog>(f, "owner")).SelectedPath = folder;
-                f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
-            });
-            Db.Field<ToolStripMenuItem>(browser, "exportar").PerformClick();
+            grid.Rows[0].Cells[6].Value = "Estadounidense";
+            string folder = exportar(browser);
             browser.Close();
 
             string[] lines = File.ReadAllLines(Directory.GetFiles(folder, "BatchBelvavo - *.txt").Single());
             Assert.Equal(4, lines.Length);
             Assert.Equal("05|85||US-998877|Global Supplies Inc|002|Estadounidense|||||||2000||||300|||||", lines[0]);
             Assert.Equal("04|85|PCE010101AB1|||||1500|||||||||||1000|200|||", lines[1]);
+        }
+
+        /// <summary>Exportar into a new folder, picked as the user would: a folder, then OK.</summary>
+        static string exportar(frmBrowser browser)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Db.NewName("diot"));
+            Directory.CreateDirectory(folder);
+            Ui.Answer(f => f.GetType().Name == "DialogForm", f =>
+            {
+                ((FolderBrowserDialog)Db.Field<CommonDialog>(f, "owner")).SelectedPath = folder;
+                f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            });
+            Db.Field<ToolStripMenuItem>(browser, "exportar").PerformClick();
+            return folder;
         }
     }
 }

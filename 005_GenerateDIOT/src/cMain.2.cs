@@ -13,6 +13,7 @@ namespace GenerateDIOT
         /// </summary>
         private bool BuscarEnGasto(ADODB.Recordset R, string CampoDinero)
         {
+            ADODB.Recordset r_DIOT = null;
             try
             {
 
@@ -21,11 +22,12 @@ namespace GenerateDIOT
                 while (!R.EOF)
                 {
                     VENTA = R.Fields["Sys_PK"].Value;
-                    if (CampoDinero == "Efectivo")
+                    // An expense without a Total has no paid share and is skipped.
+                    if (Convert.IsDBNull(R.Fields["Total"].Value) || R.Fields["Total"].Value == 0)
+                        TOTALIVA = 0;
+                    else if (CampoDinero == "Efectivo")
                     {
-                        // Cash amounts are stored with the opposite sign, so the ratio is negated;
-                        // a Total of zero makes the division fail and sends the whole run to the
-                        // catch.
+                        // Cash amounts are stored with the opposite sign, so the ratio is negated.
                         TOTALIVA = Convert.ToDecimal((-1 * R.Fields[CampoDinero].Value) / R.Fields["Total"].Value);
                     }
                     else
@@ -39,7 +41,9 @@ namespace GenerateDIOT
                     // query is run for them.
                     if (TOTALIVA > 0)
                     {
-                        ADODB.Recordset r_DIOT = new ADODB.Recordset();
+                        r_DIOT = new ADODB.Recordset();
+                        // The expense's withheld IVA goes with its first line only.
+                        bool primeraLinea = true;
                         // Abrir el recordset
                         r_DIOT.Open("select DDiot.Descuento,Pais.Sys_PK as PKPais, Pais.Codigo as IDPais,TipoOperacion.ID, Proveedor.RFC, Proveedor.Nombre,DDiot.Importe, DDiot.TImpuesto, DDiot.TasaIVA, ut_diot.RetIVA, ut_diot.Importado from (ut_diot inner join ((ut_Gasto inner join TipoOperacion on ut_Gasto.TipoOperacion=TipoOperacion.Sys_PK) inner join (Proveedor inner join (Domicilio inner join (Ciudad inner join (EdoProv inner join Pais on EdoProv.IPais=Pais.Sys_PK) on Ciudad.Estado=EdoProv.Sys_PK) on Domicilio.ICiudad=Ciudad.Sys_PK) on Proveedor.Domicilio1=Domicilio.Sys_PK) on ut_Gasto.IProveedor=Proveedor.Sys_PK) on ut_diot.IGasto=ut_Gasto.Sys_PK) inner join DDiot on ut_diot.Sys_PK=DDiot.FK_Diot where ut_diot.IGasto=" + VENTA, EDO.ADOCnn);
                         while (!r_DIOT.EOF)
@@ -55,7 +59,7 @@ namespace GenerateDIOT
                                         Convert.ToString(r_DIOT.Fields["IDPAIS"].Value),
                                         Convert.ToString(r_DIOT.Fields["NOMBRE"].Value),
                                         Convert.ToDouble(r_DIOT.Fields["IMPORTE"].Value * TOTALIVA),
-                                        Convert.ToDouble(r_DIOT.Fields["RetIVA"].Value),
+                                        primeraLinea ? Convert.ToDouble(r_DIOT.Fields["RetIVA"].Value) : 0,
                                         Convert.ToBoolean(r_DIOT.Fields["Importado"].Value),
                                         Convert.ToDouble(r_DIOT.Fields["TIMPUESTO"].Value),
                                         Convert.ToDouble(r_DIOT.Fields["TASAIVA"].Value),
@@ -69,13 +73,14 @@ namespace GenerateDIOT
                                         Convert.ToString(r_DIOT.Fields["IDPAIS"].Value),
                                         Convert.ToString(r_DIOT.Fields["NOMBRE"].Value),
                                         Convert.ToDouble(r_DIOT.Fields["IMPORTE"].Value * TOTALIVA),
-                                        Convert.ToDouble(r_DIOT.Fields["RetIVA"].Value),
+                                        primeraLinea ? Convert.ToDouble(r_DIOT.Fields["RetIVA"].Value) : 0,
                                         Convert.ToBoolean(r_DIOT.Fields["Importado"].Value),
                                         Convert.ToDouble(r_DIOT.Fields["TIMPUESTO"].Value),
                                         Convert.ToDouble(r_DIOT.Fields["TASAIVA"].Value),
                                         Convert.ToDouble(r_DIOT.Fields["Descuento"].Value),
                                         Convert.ToString(r_DIOT.Fields["ID"].Value));
                                 }
+                                primeraLinea = false;
                             }
 
                             r_DIOT.MoveNext();
@@ -92,6 +97,8 @@ namespace GenerateDIOT
             catch (Exception ex)
             {
                 R.Close();
+                if (r_DIOT != null && r_DIOT.State == (int)ADODB.ObjectStateEnum.adStateOpen)
+                    r_DIOT.Close();
                 setLastError(ex.Message);
                 return false;
             }

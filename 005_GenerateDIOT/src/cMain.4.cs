@@ -11,6 +11,8 @@ namespace GenerateDIOT
             // Opens a recordset on the shared EDO connection and reads only the first row returned
             // for this tax key. The key is inserted directly into the SQL text.
             tp.Open("select I1Compra from cfgImpuesto where Sys_PK=" + TImpuesto, EDO.ADOCnn, ADODB.CursorTypeEnum.adOpenUnspecified, ADODB.LockTypeEnum.adLockUnspecified, -1);
+            try
+            {
             if (TASA == 1)
             {
                 // TASA 1 reads the two characters starting at index 1 of I1Compra, and any other
@@ -21,6 +23,11 @@ namespace GenerateDIOT
             else
             {
                 return Convert.ToDouble(tp.Fields["I1compra"].Value.ToString().Substring(5, 2));
+            }
+            }
+            finally
+            {
+                tp.Close();
             }
         }
         /// <summary>

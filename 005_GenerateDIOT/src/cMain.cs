@@ -66,6 +66,7 @@ namespace GenerateDIOT
                 browser.setObjects(dt);
                 browser.Show();
             }
+            fechas.Dispose();
         }
 
         /// <summary>
@@ -143,6 +144,7 @@ namespace GenerateDIOT
                                 elemento[17] = (Convert.ToDouble(elemento[17]) + importe).ToString();
 
                         }
+                        elemento[20] = (Convert.ToDouble(elemento[20]) + RetIVA).ToString();
 
                         // Every matching row is updated, not only the first, and no new row is
                         // added once any row matched.
@@ -215,8 +217,8 @@ namespace GenerateDIOT
                         if (TImpuesto == 3)
                             add[17] = importe.ToString();
                     }
-                    // RetIVA is written only when the row is created. Later purchases that merge
-                    // into this row do not add their withheld IVA.
+                    // RetIVA starts the row here; later purchases that merge into this row add
+                    // their withheld IVA to it. Callers send it with one line of each purchase.
                     add[20] = RetIVA.ToString();
 
                     listaElementos.Add(add);
@@ -302,6 +304,7 @@ namespace GenerateDIOT
                             if (TImpuesto == 3)
                                 elemento[17] = (Convert.ToDecimal(elemento[17]) + importe).ToString();
                         }
+                        elemento[20] = (Convert.ToDecimal(elemento[20]) + RetIVA).ToString();
 
                         flag = true;
                     }

@@ -104,6 +104,7 @@ namespace GenerateDIOT {
         /// being shown.
         /// </summary>
         private void importarToolStripMenuItem_Click(object sender, EventArgs e) {
+            StreamWriter archivo = null;
             try {
                 FolderBrowserDialog dialogo = new FolderBrowserDialog();
                 dialogo.Description = "Seleccione un destino para guardar la carga batch";
@@ -111,15 +112,16 @@ namespace GenerateDIOT {
                     string ruta = dialogo.SelectedPath;
                     string linea = "";
                     // File.AppendText creates the file if it is missing and appends if it exists.
-                    // The time parts are joined without separators.
-                    StreamWriter archivo = File.AppendText(ruta + "\\BatchBelvavo - " + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + DateTime.Now.Hour + DateTime.Now.Minute + DateTime.Now.Second + ".txt");
+                    // The time parts are joined without separators, each padded to its width.
+                    archivo = File.AppendText(ruta + "\\BatchBelvavo - " + DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt");
                     foreach (DataGridViewRow renglon in DGrid.Rows) {
                         // A "05" row, a foreign supplier, must have values in columns 3–6. The
                         // first row that fails this shows a message naming the supplier and ends
                         // the export.
-                        if (renglon.Cells[0].Value == "05") {
+                        if (renglon.Cells[0].Value.ToString() == "05") {
                             if (!(renglon.Cells[3].Value != DBNull.Value && renglon.Cells[4].Value != DBNull.Value && renglon.Cells[5].Value != DBNull.Value && renglon.Cells[6].Value != DBNull.Value)) {
                                 MessageBox.Show("Cuando el proveedor es extranjero debe contener Número de ID Fiscal, Nombre, País de Residencia, Nacionalidad. Error en proveedor: " + renglon.Cells[4].Value);
+                                archivo.Close();
                                 return;
                             }
                         }
@@ -144,7 +146,7 @@ namespace GenerateDIOT {
                                         // is.
                                         linea += renglon.Cells[columna].Value.ToString();
                                     }
-                                } else if (renglon.Cells[0].Value == "04") {
+                                } else if (renglon.Cells[0].Value.ToString() == "04") {
                                     // For "04" rows, columns 4, 5 and 6 are left empty, but their
                                     // separators are still written.
                                     if (columna != 4 && columna != 5 && columna != 6) {
@@ -162,6 +164,7 @@ namespace GenerateDIOT {
                     archivo.Close();
                 }
             } catch (Exception ex) {
+                if (archivo != null) archivo.Close();
                 LastErrorDescription = ex.Message;
             }
         }

@@ -15,6 +15,8 @@ namespace ADODB
 
     public enum LockTypeEnum { adLockUnspecified = -1, adLockReadOnly = 1, adLockPessimistic = 2, adLockOptimistic = 3, adLockBatchOptimistic = 4 }
 
+    public enum ObjectStateEnum { adStateClosed = 0, adStateOpen = 1 }
+
     public enum CommandTypeEnum { adCmdUnspecified = -1, adCmdText = 1, adCmdTable = 2, adCmdStoredProc = 4, adCmdUnknown = 8 }
 
     public enum CursorLocationEnum { adUseNone = 1, adUseServer = 2, adUseClient = 3 }
@@ -69,6 +71,11 @@ namespace ADODB
         public bool EOF
         {
             get { return table == null || position >= table.Rows.Count; }
+        }
+
+        public int State
+        {
+            get { return table == null ? (int)ObjectStateEnum.adStateClosed : (int)ObjectStateEnum.adStateOpen; }
         }
 
         public void Open(object Source, object ActiveConnection, CursorTypeEnum CursorType = CursorTypeEnum.adOpenUnspecified,
