@@ -58,6 +58,21 @@ namespace tests
             Assert.Equal(0, c.cfdiStatus);
             Assert.Equal(36, stampedUuid(path).Length);
             Assert.Contains("Total=\"116.00\"", File.ReadAllText(path));
+
+            // A file named from the current folder is found on every call.
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Db.NewName("facturas"))).FullName;
+            string current = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                foreach (string name in new[] { Db.NewName("a") + ".xml", Db.NewName("b") + ".xml" })
+                {
+                    File.Copy(invoice(), Path.Combine(folder, name));
+                    c.timbrarCFDI(name, emisor, receptor, guid());
+                    Assert.Equal(0, c.cfdiStatus);
+                }
+            }
+            finally { Directory.SetCurrentDirectory(current); }
         }
 
         [Fact]

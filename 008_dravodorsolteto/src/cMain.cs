@@ -205,11 +205,13 @@ namespace dravodor.solteto
                 if (lista_uuids != "")
                 {
                     // The ack text is returned only when at least one UUID came back and
-                    // ErrorCodigo is 0.
+                    // ErrorCodigo is 0; another code is a failed reply.
                     if (respuestaCancelacion.ErrorCodigo == 0)
                     {
                         return respuestaCancelacion.ack;
                     }                        
+                    cfdiStatus = 3;
+                    ErrDesc = "Error al cancelar comprobante. " + respuestaCancelacion.ErrorDescripcion;
                 }
                 else
                 {
@@ -319,13 +321,17 @@ namespace dravodor.solteto
 
         /// <summary>
         /// Saves the reply bytes to a temp file, extracts every entry under the temp folder, and
-        /// returns a path built from the temp folder and the last entry's file name. It returns an
-        /// empty string on any exception.
+        /// returns the path the last file entry was extracted to. It returns an empty string on
+        /// any exception.
         /// </summary>
         private string descomprimirXML(byte[] cfdi)
         {
             string nombreArchivo = "";
             string archivo = "";
+            // The caller's current folder is given back when extraction ends, so its relative
+            // paths keep resolving.
+            string carpetaActual = Directory.GetCurrentDirectory();
+            string rutaArchivo = "";
             try
             {
                 Directory.SetCurrentDirectory(Path.GetTempPath());
@@ -369,6 +375,7 @@ namespace dravodor.solteto
                         // Entries with no file name are folder entries and produce no file.
                         if (archivo != String.Empty)
                         {
+                            rutaArchivo = rutaDestino;
                             using (FileStream streamWriter = File.Create(rutaDestino))
                             {
 
@@ -393,7 +400,7 @@ namespace dravodor.solteto
                     }
                 }                
 
-                string nombreFinal = Path.Combine(Path.GetDirectoryName(nombreArchivo), archivo);
+                string nombreFinal = rutaArchivo;
 
                 borrarArchivo(nombreArchivo);
 
@@ -404,6 +411,10 @@ namespace dravodor.solteto
                 ErrDesc = eMessage.Message;
                 borrarArchivo(nombreArchivo);
                 return "";
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(carpetaActual);
             }
         }
         /// <summary>
