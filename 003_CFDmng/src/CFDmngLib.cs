@@ -320,20 +320,22 @@ namespace CFDmng
                 {
                     sTipo = " AND ut_CFD.uf_Tipo=3 ";
                 }
+                // SQL Server's isnull takes a replacement value, as in deleteCFDIRow.
+                string sinFolioSAT = main.curDatabaseType == cMain.enumDBType.cMSSqlServer ? "isnull(ut_CFD.uf_FolioSAT,'')=''" : "isnull(ut_CFD.uf_FolioSAT)";
                 if (onlyCancel)
                 {
                     // Cancel mode lists stamped invoices, meaning uf_FolioSAT is present, that are
                     // not yet flagged uf_CanceladoSAT=1. Status 99 is included because
                     // setCancelCFDI writes it.
                     sTipo += " AND (Comprobante.Status=99 OR Comprobante.Status=1 OR Comprobante.Status=2) AND " +
-                        " NOT isnull(ut_CFD.uf_FolioSAT) " +
+                        " NOT " + sinFolioSAT + " " +
                         " AND ut_CFD.uf_CanceladoSAT<>1 ";
                 }
                 else
                 {
                     // Delete mode lists only unstamped invoices, the same condition deleteCFDIRow
                     // enforces when it deletes.
-                    sTipo += " AND (Comprobante.Status=1 OR Comprobante.Status=2) AND isnull(ut_CFD.uf_FolioSAT)";
+                    sTipo += " AND (Comprobante.Status=1 OR Comprobante.Status=2) AND " + sinFolioSAT;
                 }
                 // The LEFT JOIN keeps invoices that have no ut_CFDBitacora row. For those,
                 // uf_Reportado is null and the Informe column shows "NO".
@@ -535,7 +537,7 @@ namespace CFDmng
         public enum enumConnectionType { cAdodb = 1, cOledb = 2 };
         public object connetion;
         public enumConnectionType connectionType = enumConnectionType.cAdodb;
-        private enumDBType curDatabaseType = enumDBType.cMySql;
+        internal enumDBType curDatabaseType = enumDBType.cMySql;
         public enum enumDBType { cMSAccess = 1, cMySql = 2, cMSSqlServer = 3 };
         public string resourcePath = "";
         public string folderFactura = "Factura";
@@ -567,8 +569,8 @@ namespace CFDmng
 
             connetion = cnn;
             connectionType = cnnType;
-            // The database type is detected once, here. deleteCFDIRow relies on it to pick the
-            // isnull syntax, so setObjects must run before any delete.
+            // The database type is detected once, here. deleteCFDIRow and the list dialog rely on
+            // it to pick the isnull syntax, so setObjects must run before either.
             curDatabaseType = DatabaseType();
         }
 
@@ -774,6 +776,7 @@ namespace CFDmng
                 }
                 else
                 {
+                    dr.Close();
                     return "";
                 }
             }
