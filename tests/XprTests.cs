@@ -77,7 +77,7 @@ namespace tests
         {
             string name = "xpr-escape-" + Path.GetRandomFileName();
             string outside = Path.Combine(Path.GetTempPath(), name);
-            string src = package("../" + name, "x", "document.xml", "<GExecomXPR Pages=\"1\"><DigitalPage Orientation=\"1\">" + shape("x", "256") + "</DigitalPage></GExecomXPR>");
+            string src = package("../" + name, "x", "imagenes/", "", "document.xml", "<GExecomXPR Pages=\"1\"><DigitalPage Orientation=\"1\">" + shape("x", "256") + "</DigitalPage></GExecomXPR>");
 
             Assert.True(new XPRPDF.Xpr2Pdf().Convert(src, Path.GetTempFileName()));
             Assert.False(File.Exists(outside));

@@ -19,8 +19,8 @@ namespace XPRPDF
     public class Xpr2Pdf : XPRPDF._Xpr2Pdf
     {
         /// <summary>
-        /// Holds the message of the last exception caught in Convert. A failed unzip or XML load
-        /// returns false without touching it, so it may still hold an earlier message.
+        /// Holds the message of the last exception caught in Convert, or of a failed unzip or XML
+        /// load in LoadFile.
         /// </summary>
         private string _LastError;
 
@@ -81,7 +81,7 @@ namespace XPRPDF
                         textFrame.RelativeHorizontal = RelativeHorizontal.Column;
                         textFrame.RelativeVertical = RelativeVertical.Page;
                         // Sizes and positions are stored in twips. With MetricAct 1 they become cm
-                        // strings, e.g. a Height of 1140 twips gives "2cm".
+                        // strings, e.g. a Height of 566.93 twips gives "1cm".
                         textFrame.Height = Twip2Metric(System.Convert.ToDecimal(eShape.Attributes["Height"].Value), MetricAct).ToString() + Metric;
                         textFrame.Width = Twip2Metric(System.Convert.ToDecimal(eShape.Attributes["Width"].Value), MetricAct).ToString() + Metric;
                         textFrame.Left = Twip2Metric(System.Convert.ToDecimal(eShape.Attributes["X"].Value), MetricAct).ToString() + Metric;
@@ -117,6 +117,7 @@ namespace XPRPDF
                             bool.TryParse(eShape.Attributes["FontUnderline"].Value, out FontUnderline);
                             Text.Format.Font.Italic = FontItalic;
                             Text.Format.Font.Bold = FontBold;
+                            Text.Format.Font.Underline = FontUnderline ? Underline.Single : Underline.None;
                             // ForeColor is a Win32 COLORREF (0x00BBGGRR). ToArgb gives an opaque
                             // ARGB value, e.g. 255 gives red, 0xFFFF0000.
                             System.Drawing.Color color = ColorTranslator.FromWin32(System.Convert.ToInt32(eShape.Attributes["ForeColor"].Value));
@@ -242,7 +243,7 @@ namespace XPRPDF
 
         /// <summary>
         /// Converts twips to the unit selected by Metric: 1 cm, 2 mm, 3 inches, 4 twips unchanged.
-        /// Worked numbers: 570 twips give 1 cm. 2880 twips give 2880 × 25.4 / 1440 = 50.8 mm. 1440
+        /// Worked numbers: 566.93 twips give 1 cm. 2880 twips give 2880 × 25.4 / 1440 = 50.8 mm. 1440
         /// twips give 1 inch. Any other Metric returns 0.
         /// </summary>
         private decimal Twip2Metric(decimal twips, int Metric)
@@ -253,7 +254,7 @@ namespace XPRPDF
             switch (Metric)
             {
                 case 1: //Centimeters
-                    value = (two / 570);
+                    value = (two / (decimal)566.93);
                     break;
                 case 2: //Millimeters
                     value = (two * (decimal)25.4);
@@ -271,7 +272,8 @@ namespace XPRPDF
 
         /// <summary>
         /// Extracts every entry of the zip into outFolder, then parses document.xml from it. Any
-        /// failure, including a missing document.xml or malformed XML, returns null.
+        /// failure, including a missing document.xml or malformed XML, returns null with its
+        /// message in LastErrorDescription.
         /// </summary>
         private XmlDocument LoadFile(string src,string outFolder)
         {
@@ -282,6 +284,9 @@ namespace XPRPDF
                     ZipFile file = new ZipFile(x);
                     foreach (ZipEntry zipEntry in file)
                     {
+                        // Folder entries hold no file; nested files create their folders below.
+                        if (!zipEntry.IsFile)
+                            continue;
                         String entryFileName = zipEntry.Name;
                         byte[] buffer = new byte[4096];
                         Stream zipStream = file.GetInputStream(zipEntry);
@@ -309,8 +314,9 @@ namespace XPRPDF
 
                 return docXml;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _LastError = ex.Message;
                 return null;
             }
             
