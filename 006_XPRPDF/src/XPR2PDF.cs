@@ -243,8 +243,8 @@ namespace XPRPDF
 
         /// <summary>
         /// Converts twips to the unit selected by Metric: 1 cm, 2 mm, 3 inches, 4 twips unchanged.
-        /// Worked numbers: 566.93 twips give 1 cm. 2880 twips give 2880 × 25.4 / 1440 = 50.8 mm. 1440
-        /// twips give 1 inch. Any other Metric returns 0.
+        /// Worked numbers: 566.93 twips give 1 cm. 2880 twips give 2880 × 25.4 / 1440 = 50.8 mm.
+        /// 1440 twips give 1 inch. Any other Metric returns 0.
         /// </summary>
         private decimal Twip2Metric(decimal twips, int Metric)
         {
