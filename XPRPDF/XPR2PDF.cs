@@ -16,7 +16,7 @@ namespace XPRPDF
     /// late-bound _Xpr2Pdf dispatch interface.
     /// </summary>
     [System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.None)]
-    public class Xpr2Pdf : XPRPDF._Xpr2Pdf
+    public class Xpr2Pdf : _Xpr2Pdf
     {
         /// <summary>
         /// Holds the message of the last exception caught in Convert, or of a failed unzip or XML
@@ -59,7 +59,6 @@ namespace XPRPDF
 
                 Document xpr = new Document();
                 XmlNodeList DigitalPages = xDoc.GetElementsByTagName("DigitalPage");
-                decimal Separador = (decimal)566.93;
                 int MetricAct = 1;
                 string Metric = "cm";
                 // Each DigitalPage becomes one MigraDoc section. Its shapes are absolutely
@@ -160,7 +159,7 @@ namespace XPRPDF
                             if (value != 256)
                             {
 
-                                int lineStyle = (value & (int)System.Convert.ToByte(7));
+                                int lineStyle = (value & 7);
                                 bool DrawLeft = false;
                                 bool DrawBottom = false;
                                 bool DrawRight = false;
@@ -249,22 +248,21 @@ namespace XPRPDF
         private decimal Twip2Metric(decimal twips, int Metric)
         {
 
-            decimal two = twips;
             decimal value = 0;
             switch (Metric)
             {
                 case 1: //Centimeters
-                    value = (two / (decimal)566.93);
+                    value = (twips / 566.93m);
                     break;
                 case 2: //Millimeters
-                    value = (two * (decimal)25.4);
+                    value = (twips * 25.4m);
                     value = (value / 1440);
                     break;
                 case 3: //Inches
-                    value = (two / 1440);
+                    value = (twips / 1440);
                     break;
                 case 4:
-                    value = (two);
+                    value = (twips);
                     break;
             }
             return value;
@@ -279,9 +277,9 @@ namespace XPRPDF
         {
             try
             {
-                using (var x = System.IO.File.OpenRead(src))
+                using (var packageStream = File.OpenRead(src))
                 {
-                    ZipFile file = new ZipFile(x);
+                    ZipFile file = new ZipFile(packageStream);
                     foreach (ZipEntry zipEntry in file)
                     {
                         // Folder entries hold no file; nested files create their folders below.
