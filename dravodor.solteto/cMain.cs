@@ -95,8 +95,7 @@ namespace dravodor.solteto
                 // receiver give a 59-character idCFD, "EMISOR|GUID|RECEPTOR", counting the two
                 // pipes.
                 idCFD = rfcEmisor + "|" + guidCFD + "|" + rfcReceptor;
-                byte[] xmlZip = null;
-                xmlZip = comprimirXML(archivoXML);
+                byte[] xmlZip = comprimirXML(archivoXML);
                 if (xmlZip == null)
                 {
                     cfdiStatus = 2;
@@ -155,7 +154,6 @@ namespace dravodor.solteto
             ErrDesc = "";
             ErrCode = 0;
 
-            string idCFD = "";
             try
             {
 
@@ -236,11 +234,11 @@ namespace dravodor.solteto
         {
             try
             {
-                MD5CryptoServiceProvider x = new System.Security.Cryptography.MD5CryptoServiceProvider();
-                byte[] temp = x.ComputeHash(System.Text.Encoding.Default.GetBytes(datos));
+                MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+                byte[] hash = md5.ComputeHash(System.Text.Encoding.Default.GetBytes(datos));
                 string cadena = "";
-                for (int i = 0; i < temp.Length; i++)
-                    cadena += temp[i].ToString("x2");
+                for (int i = 0; i < hash.Length; i++)
+                    cadena += hash[i].ToString("x2");
                 return cadena;
             }
             catch (Exception eMessage)
@@ -282,18 +280,18 @@ namespace dravodor.solteto
                     byte[] buffer = new byte[4096];
                     // The entry stores only the file name with no folders, so the archive holds a
                     // single flat entry.
-                    string entryName = string.Empty + Path.GetFileName(archivoXML);
+                    string entryName = Path.GetFileName(archivoXML);
                     ZipEntry entry = new ZipEntry(entryName);
                     entry.DateTime = DateTime.Now;
 
                     zipStream.PutNextEntry(entry);
 
-                    using (FileStream innStream = System.IO.File.OpenRead(archivoXML))
+                    using (FileStream xmlStream = File.OpenRead(archivoXML))
                     {
                         int sourceBytes;
                         do
                         {
-                            sourceBytes = innStream.Read(buffer, 0, buffer.Length);
+                            sourceBytes = xmlStream.Read(buffer, 0, buffer.Length);
                             // When Read returns 0, the last pass writes zero bytes before the loop
                             // ends.
                             zipStream.Write(buffer, 0, sourceBytes);
@@ -346,11 +344,11 @@ namespace dravodor.solteto
                 nombreArchivo = Path.GetTempFileName();
                 File.WriteAllBytes(nombreArchivo, cfdi);
                 
-                using (ZipInputStream s = new ZipInputStream(File.OpenRead(nombreArchivo)))
+                using (ZipInputStream zipStream = new ZipInputStream(File.OpenRead(nombreArchivo)))
                 {
 
                     ZipEntry theEntry;
-                    while ((theEntry = s.GetNextEntry()) != null)
+                    while ((theEntry = zipStream.GetNextEntry()) != null)
                     {
 
                         // Entry names are resolved to full paths first, so names containing ".."
@@ -385,7 +383,7 @@ namespace dravodor.solteto
                                 {
                                     // Each Read returns the current entry's bytes until that entry
                                     // ends, then returns 0, which ends this loop.
-                                    size = s.Read(data, 0, data.Length);
+                                    size = zipStream.Read(data, 0, data.Length);
                                     if (size > 0)
                                     {
                                         streamWriter.Write(data, 0, size);
@@ -400,11 +398,9 @@ namespace dravodor.solteto
                     }
                 }                
 
-                string nombreFinal = rutaArchivo;
-
                 borrarArchivo(nombreArchivo);
 
-                return nombreFinal;
+                return rutaArchivo;
             }
             catch (Exception eMessage)
             {
