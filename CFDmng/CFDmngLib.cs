@@ -21,7 +21,7 @@ namespace CFDmng
         private ColumnHeader Informe;
         private ColumnHeader Cliente;
         private Button btnEliminar;
-        private Button button1;
+        private Button btnCerrar;
         private CheckBox chkSelAll;
         private ComboBox cmbType;
         private Label label4;
@@ -52,7 +52,7 @@ namespace CFDmng
             this.Informe = new System.Windows.Forms.ColumnHeader();
             this.Cliente = new System.Windows.Forms.ColumnHeader();
             this.btnEliminar = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnCerrar = new System.Windows.Forms.Button();
             this.chkSelAll = new System.Windows.Forms.CheckBox();
             this.cmbType = new System.Windows.Forms.ComboBox();
             this.label4 = new System.Windows.Forms.Label();
@@ -102,17 +102,17 @@ namespace CFDmng
             this.btnEliminar.TabIndex = 19;
             this.btnEliminar.Text = "Eliminar seleccionados";
             this.btnEliminar.UseVisualStyleBackColor = false;
-            this.btnEliminar.Click += new System.EventHandler(this.button2_Click);
+            this.btnEliminar.Click += new System.EventHandler(this.btnEliminar_Click);
             // 
-            // button1
+            // btnCerrar
             // 
-            this.button1.Location = new System.Drawing.Point(434, 423);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(81, 30);
-            this.button1.TabIndex = 20;
-            this.button1.Text = "&Cerrar";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnCerrar.Location = new System.Drawing.Point(434, 423);
+            this.btnCerrar.Name = "btnCerrar";
+            this.btnCerrar.Size = new System.Drawing.Size(81, 30);
+            this.btnCerrar.TabIndex = 20;
+            this.btnCerrar.Text = "&Cerrar";
+            this.btnCerrar.UseVisualStyleBackColor = true;
+            this.btnCerrar.Click += new System.EventHandler(this.btnCerrar_Click);
             // 
             // chkSelAll
             // 
@@ -207,7 +207,7 @@ namespace CFDmng
             this.Controls.Add(this.cmbMonth);
             this.Controls.Add(this.cmbYear);
             this.Controls.Add(this.btnEliminar);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnCerrar);
             this.Controls.Add(this.chkSelAll);
             this.Controls.Add(this.cmbType);
             this.Controls.Add(this.label4);
@@ -311,7 +311,7 @@ namespace CFDmng
                 string sSQL = "";
                 string sTipo = "";
                 // Must stay in step with the item order in cmbType and with the type checks in
-                // button2_Click and btnCancelado_Click.
+                // btnEliminar_Click and btnCancelado_Click.
                 if (cmbType.SelectedIndex == 0)
                 {
                     sTipo = " AND ut_CFD.uf_Tipo=2 ";
@@ -347,8 +347,7 @@ namespace CFDmng
                     main.msg("Error al consultar base de datos", MessageBoxIcon.Error); 
                     return false; 
                 }
-                DataSet ds1 = null;
-                ds1 = toDataSet(ds);
+                DataSet ds1 = toDataSet(ds);
                 foreach (DataRow r in ds1.Tables[0].Rows)
                 {
                     // The folio is zero-padded to 8 digits after the series. For example, series
@@ -422,7 +421,7 @@ namespace CFDmng
             loadList();
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void btnEliminar_Click(object sender, EventArgs e)
         {
             bool Bchec = false;
             foreach (ListViewItem item in lvw.Items)
@@ -434,7 +433,7 @@ namespace CFDmng
                     if (item.SubItems[3].Text.ToUpper() != "NO")
                     {
                         item.Selected = true;
-                        main.msg("No se puede continuar porque el comprobante " + item.Text + " se encuentra registrado en un informe mensual de uso de folios del mes correspondiente a " + item.SubItems[1].Text.ToString() + ". Para continuar debe eliminar el reporte del sistema.", MessageBoxIcon.Warning);
+                        main.msg("No se puede continuar porque el comprobante " + item.Text + " se encuentra registrado en un informe mensual de uso de folios del mes correspondiente a " + item.SubItems[1].Text + ". Para continuar debe eliminar el reporte del sistema.", MessageBoxIcon.Warning);
                         return;
                     }
                     Bchec = true;
@@ -480,7 +479,7 @@ namespace CFDmng
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnCerrar_Click(object sender, EventArgs e)
         {
             Close();
         }
@@ -585,7 +584,7 @@ namespace CFDmng
             {
                 if (connectionType == enumConnectionType.cOledb)
                 {
-                    OleDbCommand cmd = ((OleDbConnection)connetion).CreateCommand(); ;
+                    OleDbCommand cmd = ((OleDbConnection)connetion).CreateCommand();
                     cmd.CommandType = CommandType.Text;
                     cmd.CommandText = sql;
                     OleDbDataAdapter cmda = new OleDbDataAdapter(cmd);
@@ -713,21 +712,21 @@ namespace CFDmng
         {
             // Comprobante.Status is set to 99 only after the ut_CFD flag is written, and only on
             // OLE DB. The return value reflects only the first update.
-            bool B = executeCommand("UPDATE ut_CFD SET uf_CanceladoSAT=1 WHERE Sys_PK=" + pkcfd);
-            if (B && connectionType == enumConnectionType.cOledb)
+            bool bok = executeCommand("UPDATE ut_CFD SET uf_CanceladoSAT=1 WHERE Sys_PK=" + pkcfd);
+            if (bok && connectionType == enumConnectionType.cOledb)
             {
-                OleDbCommand cmd = ((OleDbConnection)connetion).CreateCommand(); ;
+                OleDbCommand cmd = ((OleDbConnection)connetion).CreateCommand();
                 cmd.CommandType = CommandType.Text;
                 cmd.CommandText = "SELECT uf_IVenta FROM ut_CFD WHERE Sys_PK=" + pkcfd;
                 // uf_IVenta links to Comprobante.Sys_PK. A missing or null link skips the status
                 // update.
-                object obok = cmd.ExecuteScalar();
-                if (obok != null && !Convert.IsDBNull(obok))
+                object iVenta = cmd.ExecuteScalar();
+                if (iVenta != null && !Convert.IsDBNull(iVenta))
                 {
-                    executeCommand("UPDATE Comprobante SET Status=99 WHERE Sys_PK="+obok.ToString());
+                    executeCommand("UPDATE Comprobante SET Status=99 WHERE Sys_PK="+iVenta.ToString());
                 }
             }
-            return B;
+            return bok;
         }
         /// <summary>
         /// Get file path without extension, inside resourcePath and the folder of the document type
