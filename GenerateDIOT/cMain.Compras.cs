@@ -19,25 +19,25 @@ namespace GenerateDIOT
             try
             {
                 int IdCompra = 0;
-                decimal Total = 0;
+                decimal Proporcion = 0;
                 while (!R.EOF)
                 {
                     IdCompra = R.Fields["Sys_PK"].Value;
                     #region cálculo de descuento pagado con dinero electrónico
-                    // Total becomes the share of the purchase paid through CampoDinero. The
+                    // Proporcion becomes the share of the purchase paid through CampoDinero. The
                     // "Efectivo" field is negated first, so its stored value is expected to be
                     // negative. For example, Efectivo -250 on a Total of 1000 gives 0.25, and any
                     // other field holding 400 on 1000 gives 0.4. A purchase without a Total gets 0.
                     if (Convert.IsDBNull(R.Fields["Total"].Value) || R.Fields["Total"].Value == 0)
-                        Total = 0;
+                        Proporcion = 0;
                     else if (CampoDinero == "Efectivo")
-                        Total = Convert.ToDecimal(-1 * R.Fields[CampoDinero].Value / R.Fields["Total"].Value);
+                        Proporcion = Convert.ToDecimal(-1 * R.Fields[CampoDinero].Value / R.Fields["Total"].Value);
                     else
-                        Total = Convert.ToDecimal(R.Fields[CampoDinero].Value / R.Fields["Total"].Value);
+                        Proporcion = Convert.ToDecimal(R.Fields[CampoDinero].Value / R.Fields["Total"].Value);
                     #endregion
                     // A share of zero or below skips the purchase completely, so none of its tax
                     // lines are reported.
-                    if (Total > 0)
+                    if (Proporcion > 0)
                     {
                         DDiot = new ADODB.Recordset();
                         // The purchase's withheld IVA goes with its first line only.
@@ -62,7 +62,7 @@ namespace GenerateDIOT
                                                 Convert.ToInt32(DDiot.Fields["PKPAIS"].Value),
                                                 Convert.ToString(DDiot.Fields["IDPAIS"].Value),
                                                 Convert.ToString(DDiot.Fields["NOMBRE"].Value),
-                                                Convert.ToDouble(DDiot.Fields["IMPORTE"].Value * Total),
+                                                Convert.ToDouble(DDiot.Fields["IMPORTE"].Value * Proporcion),
                                                 primeraLinea ? Convert.ToDouble(DDiot.Fields["RetIVA"].Value) : 0,
                                                 Convert.ToBoolean(DDiot.Fields["Importado"].Value),
                                                 Convert.ToDouble(DDiot.Fields["TIMPUESTO"].Value),
@@ -96,7 +96,7 @@ namespace GenerateDIOT
                                                         Convert.ToInt32(DDiot.Fields["PKPAIS"].Value),
                                                         Convert.ToString(DDiot.Fields["IDPAIS"].Value),
                                                         Convert.ToString(DDiot.Fields["NOMBRE"].Value),
-                                                        Convert.ToDouble(DDiot.Fields["IMPORTE"].Value * Total),
+                                                        Convert.ToDouble(DDiot.Fields["IMPORTE"].Value * Proporcion),
                                                         0,
                                                         Convert.ToBoolean(DDiot.Fields["Importado"].Value),
                                                         Convert.ToDouble(DDiot.Fields["TIMPUESTO"].Value),
@@ -108,7 +108,7 @@ namespace GenerateDIOT
                                                     Convert.ToInt32(DDiot.Fields["PKPAIS"].Value),
                                                     Convert.ToString(DDiot.Fields["IDPAIS"].Value),
                                                     Convert.ToString(DDiot.Fields["NOMBRE"].Value),
-                                                    Convert.ToDouble(DDiot.Fields["IMPORTE"].Value * Total),
+                                                    Convert.ToDouble(DDiot.Fields["IMPORTE"].Value * Proporcion),
                                                     0,
                                                     Convert.ToBoolean(DDiot.Fields["Importado"].Value),
                                                     Convert.ToDouble(DDiot.Fields["TIMPUESTO"].Value),
@@ -128,7 +128,7 @@ namespace GenerateDIOT
                                                         Convert.ToInt32(DDiot.Fields["PKPAIS"].Value),
                                                         Convert.ToString(DDiot.Fields["IDPAIS"].Value),
                                                         Convert.ToString(DDiot.Fields["NOMBRE"].Value),
-                                                        Convert.ToDouble(DDiot.Fields["IMPORTE"].Value * Total),
+                                                        Convert.ToDouble(DDiot.Fields["IMPORTE"].Value * Proporcion),
                                                         primeraLinea ? Convert.ToDouble(DDiot.Fields["RetIVA"].Value) : 0,
                                                         Convert.ToBoolean(DDiot.Fields["Importado"].Value),
                                                         Convert.ToDouble(DDiot.Fields["TIMPUESTO"].Value),
@@ -168,7 +168,7 @@ namespace GenerateDIOT
                     }
                     // The share is reset so that a purchase skipped at the positive check cannot
                     // carry over the previous purchase's share.
-                    Total = 0;
+                    Proporcion = 0;
                     R.MoveNext();
                 }
                 R.Close();

@@ -17,35 +17,35 @@ namespace GenerateDIOT
             try
             {
 
-                int VENTA = 0;
-                decimal TOTALIVA = 0;
+                int IdGasto = 0;
+                decimal Proporcion = 0;
                 while (!R.EOF)
                 {
-                    VENTA = R.Fields["Sys_PK"].Value;
+                    IdGasto = R.Fields["Sys_PK"].Value;
                     // An expense without a Total has no paid share and is skipped.
                     if (Convert.IsDBNull(R.Fields["Total"].Value) || R.Fields["Total"].Value == 0)
-                        TOTALIVA = 0;
+                        Proporcion = 0;
                     else if (CampoDinero == "Efectivo")
                     {
                         // Cash amounts are stored with the opposite sign, so the ratio is negated.
-                        TOTALIVA = Convert.ToDecimal((-1 * R.Fields[CampoDinero].Value) / R.Fields["Total"].Value);
+                        Proporcion = Convert.ToDecimal((-1 * R.Fields[CampoDinero].Value) / R.Fields["Total"].Value);
                     }
                     else
                     {
                         // Ratio of the paid part to the total, e.g. 500 paid of a 1000 total gives
                         // 0.5.
-                        TOTALIVA = Convert.ToDecimal(R.Fields[CampoDinero].Value / R.Fields["Total"].Value);
+                        Proporcion = Convert.ToDecimal(R.Fields[CampoDinero].Value / R.Fields["Total"].Value);
                     }
 
                     // Expenses with a zero or negative ratio add nothing to the report, so no
                     // query is run for them.
-                    if (TOTALIVA > 0)
+                    if (Proporcion > 0)
                     {
                         r_DIOT = new ADODB.Recordset();
                         // The expense's withheld IVA goes with its first line only.
                         bool primeraLinea = true;
                         // Abrir el recordset
-                        r_DIOT.Open("select DDiot.Descuento,Pais.Sys_PK as PKPais, Pais.Codigo as IDPais,TipoOperacion.ID, Proveedor.RFC, Proveedor.Nombre,DDiot.Importe, DDiot.TImpuesto, DDiot.TasaIVA, ut_diot.RetIVA, ut_diot.Importado from (ut_diot inner join ((ut_Gasto inner join TipoOperacion on ut_Gasto.TipoOperacion=TipoOperacion.Sys_PK) inner join (Proveedor inner join (Domicilio inner join (Ciudad inner join (EdoProv inner join Pais on EdoProv.IPais=Pais.Sys_PK) on Ciudad.Estado=EdoProv.Sys_PK) on Domicilio.ICiudad=Ciudad.Sys_PK) on Proveedor.Domicilio1=Domicilio.Sys_PK) on ut_Gasto.IProveedor=Proveedor.Sys_PK) on ut_diot.IGasto=ut_Gasto.Sys_PK) inner join DDiot on ut_diot.Sys_PK=DDiot.FK_Diot where ut_diot.IGasto=" + VENTA, EDO.ADOCnn);
+                        r_DIOT.Open("select DDiot.Descuento,Pais.Sys_PK as PKPais, Pais.Codigo as IDPais,TipoOperacion.ID, Proveedor.RFC, Proveedor.Nombre,DDiot.Importe, DDiot.TImpuesto, DDiot.TasaIVA, ut_diot.RetIVA, ut_diot.Importado from (ut_diot inner join ((ut_Gasto inner join TipoOperacion on ut_Gasto.TipoOperacion=TipoOperacion.Sys_PK) inner join (Proveedor inner join (Domicilio inner join (Ciudad inner join (EdoProv inner join Pais on EdoProv.IPais=Pais.Sys_PK) on Ciudad.Estado=EdoProv.Sys_PK) on Domicilio.ICiudad=Ciudad.Sys_PK) on Proveedor.Domicilio1=Domicilio.Sys_PK) on ut_Gasto.IProveedor=Proveedor.Sys_PK) on ut_diot.IGasto=ut_Gasto.Sys_PK) inner join DDiot on ut_diot.Sys_PK=DDiot.FK_Diot where ut_diot.IGasto=" + IdGasto, EDO.ADOCnn);
                         while (!r_DIOT.EOF)
                         {
                             if (r_DIOT.Fields["Importe"].Value > 0)
@@ -58,7 +58,7 @@ namespace GenerateDIOT
                                         Convert.ToInt32(r_DIOT.Fields["PKPAIS"].Value),
                                         Convert.ToString(r_DIOT.Fields["IDPAIS"].Value),
                                         Convert.ToString(r_DIOT.Fields["NOMBRE"].Value),
-                                        Convert.ToDouble(r_DIOT.Fields["IMPORTE"].Value * TOTALIVA),
+                                        Convert.ToDouble(r_DIOT.Fields["IMPORTE"].Value * Proporcion),
                                         primeraLinea ? Convert.ToDouble(r_DIOT.Fields["RetIVA"].Value) : 0,
                                         Convert.ToBoolean(r_DIOT.Fields["Importado"].Value),
                                         Convert.ToDouble(r_DIOT.Fields["TIMPUESTO"].Value),
@@ -72,7 +72,7 @@ namespace GenerateDIOT
                                         Convert.ToInt32(r_DIOT.Fields["PKPAIS"].Value),
                                         Convert.ToString(r_DIOT.Fields["IDPAIS"].Value),
                                         Convert.ToString(r_DIOT.Fields["NOMBRE"].Value),
-                                        Convert.ToDouble(r_DIOT.Fields["IMPORTE"].Value * TOTALIVA),
+                                        Convert.ToDouble(r_DIOT.Fields["IMPORTE"].Value * Proporcion),
                                         primeraLinea ? Convert.ToDouble(r_DIOT.Fields["RetIVA"].Value) : 0,
                                         Convert.ToBoolean(r_DIOT.Fields["Importado"].Value),
                                         Convert.ToDouble(r_DIOT.Fields["TIMPUESTO"].Value),
@@ -89,7 +89,7 @@ namespace GenerateDIOT
                     }
 
                     // Reset so a failed or skipped ratio never carries into the next expense.
-                    TOTALIVA = 0;
+                    Proporcion = 0;
                     R.MoveNext();
                 }
                 R.Close();

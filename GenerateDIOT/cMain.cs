@@ -53,7 +53,6 @@ namespace GenerateDIOT
 
                 foreach (string[] element in listaElementos)
                 {
-                    dt.NewRow();
                     // Each string[] from listaElementos becomes one row. Null slots show as empty
                     // cells.
                     dt.Rows.Add(element);
@@ -80,10 +79,8 @@ namespace GenerateDIOT
             try
             {
 
-                bool flag = false;
+                bool encontrado = false;
                 string TipoTercero = "04";
-                string[] elemento;
-                double rateCarrier;
                 string[] add;
 
                 // IDPais "001" marks a domestic supplier (third-party type "04"). Any other value
@@ -91,9 +88,8 @@ namespace GenerateDIOT
                 if (IDPais != "001")
                     TipoTercero = "05";
 
-                foreach (var item in listaElementos)
+                foreach (string[] elemento in listaElementos)
                 {
-                    elemento = item;
                     // A match on column 3 lets foreign suppliers, whose RFC is stored as the
                     // fiscal ID, merge with their earlier purchases the same way domestic ones do.
                     if (elemento[1] == TipoOperacion && (elemento[2] == RFC || elemento[3] == RFC) && elemento[4] == NombreProveedor)
@@ -106,14 +102,12 @@ namespace GenerateDIOT
                                 // The discount IVA is descuento times IVA(TImpuesto, TasaIVA)
                                 // times 0.01. If IVA returns 16, a discount of 100 adds 16 to
                                 // column 21.
-                                rateCarrier = Convert.ToDouble(.01);
-                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                             }
                             if (TImpuesto == 1 && TasaIVA == 2)
                             {
                                 elemento[10] = (Convert.ToDouble(elemento[10]) + importe).ToString();
-                                rateCarrier = Convert.ToDouble(.01);
-                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                             }
                             // TImpuesto 2 goes to the 0% column (18) and TImpuesto 3 goes to the
                             // exempt column (19). Only TImpuesto 1 also carries a discount.
@@ -127,14 +121,12 @@ namespace GenerateDIOT
                             if (TImpuesto == 1 && TasaIVA == 1)
                             {
                                 elemento[13] = (Convert.ToDouble(elemento[13]) + importe).ToString();
-                                rateCarrier = Convert.ToDouble(.01);
-                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                             }
                             if (TImpuesto == 1 && TasaIVA == 2)
                             {
                                 elemento[15] = (Convert.ToDouble(elemento[15]) + importe).ToString();
-                                rateCarrier = Convert.ToDouble(.01);
-                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                             }
                             // For imports, TImpuesto 2 and 3 both accumulate into column 17, the
                             // exempt-import column.
@@ -148,11 +140,11 @@ namespace GenerateDIOT
 
                         // Every matching row is updated, not only the first, and no new row is
                         // added once any row matched.
-                        flag = true;
+                        encontrado = true;
                     }
                 }
 
-                if (!flag)
+                if (!encontrado)
                 {
                     add = new string[22];
                     add[0] = TipoTercero;
@@ -184,14 +176,12 @@ namespace GenerateDIOT
                         if (TImpuesto == 1 && TasaIVA == 1)
                         {
                             add[7] = importe.ToString();
-                            rateCarrier = Convert.ToDouble(.01);
-                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                         }
                         if (TImpuesto == 1 && TasaIVA == 2)
                         {
                             add[10] = importe.ToString();
-                            rateCarrier = Convert.ToDouble(.01);
-                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                         }
                         if (TImpuesto == 2)
                             add[18] = importe.ToString();
@@ -203,14 +193,12 @@ namespace GenerateDIOT
                         if (TImpuesto == 1 && TasaIVA == 1)
                         {
                             add[13] = importe.ToString();
-                            rateCarrier = Convert.ToDouble(.01);
-                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                         }
                         if (TImpuesto == 1 && TasaIVA == 2)
                         {
                             add[15] = importe.ToString();
-                            rateCarrier = Convert.ToDouble(.01);
-                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                         }
                         if (TImpuesto == 2)
                             add[17] = importe.ToString();
@@ -241,10 +229,8 @@ namespace GenerateDIOT
             try
             {
 
-                bool flag = false;
+                bool encontrado = false;
                 string TipoTercero = "04";
-                string[] elemento;
-                double rateCarrier;
                 string[] add;
 
                 if (IDPais != "001")
@@ -258,9 +244,8 @@ namespace GenerateDIOT
                         return;
                 }
 
-                foreach (var item in listaElementos)
+                foreach (string[] elemento in listaElementos)
                 {
-                    elemento = item;
                     if (elemento[1] == TipoOperacion && (elemento[2] == RFC || elemento[3] == RFC) && elemento[4] == NombreProveedor)
                     {
 
@@ -271,14 +256,12 @@ namespace GenerateDIOT
                                 // Decimal accumulation keeps integer sums exact. The discount
                                 // column (21) is still accumulated as double.
                                 elemento[7] = (Convert.ToDecimal(elemento[7]) + importe).ToString();
-                                rateCarrier = Convert.ToDouble(.01);
-                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                             }
                             if (TImpuesto == 1 && TasaIVA == 2)
                             {
                                 elemento[10] = (Convert.ToDecimal(elemento[10]) + importe).ToString();
-                                rateCarrier = Convert.ToDouble(.01);
-                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                             }
                             if (TImpuesto == 2)
                                 elemento[18] = (Convert.ToDecimal(elemento[18]) + importe).ToString();
@@ -290,14 +273,12 @@ namespace GenerateDIOT
                             if (TImpuesto == 1 && TasaIVA == 1)
                             {
                                 elemento[13] = (Convert.ToDecimal(elemento[13]) + importe).ToString();
-                                rateCarrier = Convert.ToDouble(.01);
-                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                             }
                             if (TImpuesto == 1 && TasaIVA == 2)
                             {
                                 elemento[15] = (Convert.ToDecimal(elemento[15]) + importe).ToString();
-                                rateCarrier = Convert.ToDouble(.01);
-                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                                elemento[21] = (Convert.ToDouble(elemento[21]) + descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                             }
                             if (TImpuesto == 2)
                                 elemento[17] = (Convert.ToDecimal(elemento[17]) + importe).ToString();
@@ -306,11 +287,11 @@ namespace GenerateDIOT
                         }
                         elemento[20] = (Convert.ToDecimal(elemento[20]) + RetIVA).ToString();
 
-                        flag = true;
+                        encontrado = true;
                     }
                 }
 
-                if (!flag)
+                if (!encontrado)
                 {
                     add = new string[22];
                     add[0] = TipoTercero;
@@ -326,14 +307,12 @@ namespace GenerateDIOT
                         if (TImpuesto == 1 && TasaIVA == 1)
                         {
                             add[7] = importe.ToString();
-                            rateCarrier = Convert.ToDouble(.01);
-                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                         }
                         if (TImpuesto == 1 && TasaIVA == 2)
                         {
                             add[10] = importe.ToString();
-                            rateCarrier = Convert.ToDouble(.01);
-                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                         }
                         if (TImpuesto == 2)
                             add[18] = importe.ToString();
@@ -345,14 +324,12 @@ namespace GenerateDIOT
                         if (TImpuesto == 1 && TasaIVA == 1)
                         {
                             add[13] = importe.ToString();
-                            rateCarrier = Convert.ToDouble(.01);
-                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                         }
                         if (TImpuesto == 1 && TasaIVA == 2)
                         {
                             add[15] = importe.ToString();
-                            rateCarrier = Convert.ToDouble(.01);
-                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * rateCarrier).ToString();
+                            add[21] = (descuento * IVA(TImpuesto, TasaIVA) * .01).ToString();
                         }
                         if (TImpuesto == 2)
                             add[17] = importe.ToString();

@@ -22,7 +22,7 @@ namespace GenerateDIOT {
         private DataGridView DGrid;
         private MenuStrip menuStrip1;
         /// <summary>
-        /// Its Click event runs importarToolStripMenuItem_Click, the routine that writes the batch
+        /// Its Click event runs exportarToolStripMenuItem_Click, the routine that writes the batch
         /// file.
         /// </summary>
         private ToolStripMenuItem exportar;
@@ -103,7 +103,7 @@ namespace GenerateDIOT {
         /// time. Any exception stops the export and is stored in LastErrorDescription instead of
         /// being shown.
         /// </summary>
-        private void importarToolStripMenuItem_Click(object sender, EventArgs e) {
+        private void exportarToolStripMenuItem_Click(object sender, EventArgs e) {
             StreamWriter archivo = null;
             try {
                 FolderBrowserDialog dialogo = new FolderBrowserDialog();
@@ -173,7 +173,7 @@ namespace GenerateDIOT {
         /// Lets the user pick one .txt file and opens it with FileMode.Open. If opening fails, it
         /// shows the error text and then rethrows the exception to the caller.
         /// </summary>
-        private void exportarToolStripMenuItem_Click(object sender, EventArgs e) {
+        private void importarToolStripMenuItem_Click(object sender, EventArgs e) {
             OpenFileDialog dialogo = new OpenFileDialog();
             dialogo.Multiselect = false;
             dialogo.InitialDirectory = "C:\\";
@@ -248,7 +248,7 @@ namespace GenerateDIOT {
             this.exportar.Name = "exportar";
             this.exportar.Size = new Size(62, 20);
             this.exportar.Text = "&Exportar";
-            this.exportar.Click += new EventHandler(this.importarToolStripMenuItem_Click);
+            this.exportar.Click += new EventHandler(this.exportarToolStripMenuItem_Click);
             // 
             // salirToolStripMenuItem
             // 
