@@ -179,10 +179,10 @@ namespace talnoza.Data.MySqlAdapter
 
         private string hashMD5(string v)
         {
-            MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
-            byte[] s = x.ComputeHash(System.Text.Encoding.Default.GetBytes(v));
+            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+            byte[] hash = md5.ComputeHash(System.Text.Encoding.Default.GetBytes(v));
 
-            return System.BitConverter.ToString(s).Replace("-", "").ToLower();
+            return System.BitConverter.ToString(hash).Replace("-", "").ToLower();
 
         }
 

@@ -108,10 +108,9 @@ namespace talnoza.Data.MySqlAdapter
         /// </summary>
         public bool create_sys_catalog()
         {
-            MySqlCommand cmd = new MySqlCommand();
             try
             {
-                cmd= ThisAccess.DBEngine.commandFactory(@"CREATE TABLE sys_catalog(
+                MySqlCommand cmd = ThisAccess.DBEngine.commandFactory(@"CREATE TABLE sys_catalog(
 	                                                    sys_pk int AUTO_INCREMENT NOT NULL PRIMARY KEY,
 	                                                    sys_timestamp datetime NOT NULL,
 	                                                    sys_guid varchar(32) NOT NULL UNIQUE,
@@ -376,8 +375,7 @@ namespace talnoza.Data.MySqlAdapter
         /// </summary>
         private bool insertObjectName(string name, string type,string description)
         {
-            MySqlEngine EN =  ThisAccess.DBEngine;
-            MySqlCommand logCommand = EN.commandFactory(@"INSERT INTO sys_catalog
+            MySqlCommand logCommand = ThisAccess.DBEngine.commandFactory(@"INSERT INTO sys_catalog
                                                    (sys_timestamp
                                                    ,sys_guid
                                                    ,sys_dtcreated
@@ -540,8 +538,7 @@ namespace talnoza.Data.MySqlAdapter
 		/// </summary>
 		public bool dropField(string table,string field)
 		{
-            MySqlEngine EN = ThisAccess.DBEngine;
-            MySqlCommand cmd = EN.commandFactory("ALTER TABLE " + table.Replace("'", "'''") + " DROP COLUMN " + field.Replace("'", "'''") + ";");
+            MySqlCommand cmd = ThisAccess.DBEngine.commandFactory("ALTER TABLE " + table.Replace("'", "'''") + " DROP COLUMN " + field.Replace("'", "'''") + ";");
 			
 			try
 			{
@@ -582,8 +579,7 @@ namespace talnoza.Data.MySqlAdapter
 		/// </summary>
 		public bool dropIndex(string table,string idxname)
 		{
-			MySqlEngine EN = ThisAccess.DBEngine;
-            MySqlCommand cmd = EN.commandFactory("DROP INDEX " + idxname.Replace("'", "'''") + " ON " + table.Replace("'", "'''") + ";");
+            MySqlCommand cmd = ThisAccess.DBEngine.commandFactory("DROP INDEX " + idxname.Replace("'", "'''") + " ON " + table.Replace("'", "'''") + ";");
 			
 			try
 			{

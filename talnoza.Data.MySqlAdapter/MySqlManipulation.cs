@@ -348,7 +348,7 @@ namespace talnoza.Data.MySqlAdapter
 						break;
 					case "sys_recver":
 
-						sys_recver =  reader.IsDBNull(i)?0:reader.GetInt32(i) ;;
+						sys_recver =  reader.IsDBNull(i)?0:reader.GetInt32(i) ;
 						flag++;
 						break;
 					case "sys_lock":
@@ -470,8 +470,8 @@ namespace talnoza.Data.MySqlAdapter
 		
 									else
 									{
-  										if((Entity)((entityField)entidad[camponom]).value==null)	
-		    								((entityField)entidad[camponom]).value = (Entity)entidad.NewObjectByType(((entityFieldDef)entidad[camponom]).entity);
+  										if(((entityField)entidad[camponom]).value==null)	
+		    								((entityField)entidad[camponom]).value = entidad.NewObjectByType(((entityFieldDef)entidad[camponom]).entity);
 			    						((Entity)((entityField)entidad[camponom]).value).setControlFields(reader.GetInt32(i),"",DateTime.Now,DateTime.Now,0,0,false);
 			    						((Entity)((entityField)entidad[camponom]).value).setLoadLevel(loadLevel.Header);
 									}
@@ -710,10 +710,9 @@ namespace talnoza.Data.MySqlAdapter
 		public bool checkLock(int lockid, string table)
 		{
 			object ret;
-			MySqlCommand cmd = new MySqlCommand();
 
 
-			cmd = ThisAccess.DBEngine.commandFactory("SELECT sys_pk FROM sys_catalog WHERE objectname=@objectname;");
+			MySqlCommand cmd = ThisAccess.DBEngine.commandFactory("SELECT sys_pk FROM sys_catalog WHERE objectname=@objectname;");
 			cmd.Parameters.AddWithValue("@objectname",table);
 
 			object tableid = cmd.ExecuteScalar();
@@ -781,7 +780,7 @@ namespace talnoza.Data.MySqlAdapter
 					if(fld.type==fieldTypes.String)
 					{
 						str = str + ", "+((stringField)fld).field+"=?"+((stringField)fld).name;
-        					if((string)((stringField)fld).value==null)
+        					if(((stringField)fld).value==null)
 							cmd.Parameters.Add("@"+((stringField)fld).name, MySqlDbType.VarChar,1).Value = System.DBNull.Value;
 						else
 							cmd.Parameters.Add("@"+((stringField)fld).name, MySqlDbType.VarChar,((stringField)fld).value.Length).Value = ((stringField)fld).value;
@@ -874,7 +873,7 @@ namespace talnoza.Data.MySqlAdapter
 					if(fld.type==fieldTypes.String)
 					{
 						str = str + ", @"+((stringField)fld).name;
-						if((string)((stringField)fld).value==null)
+						if(((stringField)fld).value==null)
 							cmd.Parameters.Add("@"+((stringField)fld).name, MySqlDbType.VarChar,1).Value = System.DBNull.Value;
 						else
 							cmd.Parameters.Add("@"+((stringField)fld).name, MySqlDbType.VarChar,((stringField)fld).value.Length).Value = ((stringField)fld).value;

@@ -116,45 +116,45 @@ namespace talnoza.Data.MySqlAdapter
                                 string valuestr = MySqlHelper.EscapeString(p.Value.ToString());
                                 dc.CommandText = dc.CommandText.Replace("@{" + p.Key + "}", valuestr);
                             }
-                            else dc.Parameters.Add("@" + p.Key, MySqlDbType.VarChar, p.Value.ToString().Length).Value = (string)p.Value;
+                            else dc.Parameters.Add("@" + p.Key, MySqlDbType.VarChar, p.Value.ToString().Length).Value = p.Value;
                             break;
                         case "short":
                         case "int16":
-                            dc.Parameters.Add(p.Key, MySqlDbType.Int16).Value = (Int16)p.Value;
+                            dc.Parameters.Add(p.Key, MySqlDbType.Int16).Value = p.Value;
                             break;
                         case "int":
                         case "int32":
-                            dc.Parameters.Add(p.Key, MySqlDbType.Int32).Value = (Int32)p.Value;
+                            dc.Parameters.Add(p.Key, MySqlDbType.Int32).Value = p.Value;
                             break;
                         case "long":
                         case "int64":
-                            dc.Parameters.Add(p.Key, MySqlDbType.Int64).Value = (Int64)p.Value;
+                            dc.Parameters.Add(p.Key, MySqlDbType.Int64).Value = p.Value;
                             break;
                         case "byte":
                         case "byte[]":
                             if (p.Value.GetType().IsArray)
                             {
-                                dc.Parameters.Add(p.Key, MySqlDbType.VarBinary, ((byte[])p.Value).Length).Value = (byte[])p.Value;
+                                dc.Parameters.Add(p.Key, MySqlDbType.VarBinary, ((byte[])p.Value).Length).Value = p.Value;
                             }
-                            else dc.Parameters.Add(p.Key, MySqlDbType.UByte).Value = (byte)p.Value;
+                            else dc.Parameters.Add(p.Key, MySqlDbType.UByte).Value = p.Value;
                             break;
                         case "bool":
                         case "boolean":
-                            dc.Parameters.Add(p.Key, MySqlDbType.Bit).Value = (bool)p.Value;
+                            dc.Parameters.Add(p.Key, MySqlDbType.Bit).Value = p.Value;
                             break;
 
                         case "datetime":
-                            dc.Parameters.Add(p.Key, MySqlDbType.Datetime).Value = (DateTime)p.Value;
+                            dc.Parameters.Add(p.Key, MySqlDbType.Datetime).Value = p.Value;
                             break;
                         case "decimal":
-                            dc.Parameters.Add(p.Key, MySqlDbType.Decimal).Value = (decimal)p.Value;
+                            dc.Parameters.Add(p.Key, MySqlDbType.Decimal).Value = p.Value;
                             break;
                         case "float":
                         case "single":
-                            dc.Parameters.Add(p.Key, MySqlDbType.Float).Value = (float)p.Value;
+                            dc.Parameters.Add(p.Key, MySqlDbType.Float).Value = p.Value;
                             break;
                         case "double":
-                            dc.Parameters.Add(p.Key, MySqlDbType.Double).Value = (double)p.Value;
+                            dc.Parameters.Add(p.Key, MySqlDbType.Double).Value = p.Value;
                             break;
                         default:
                             dc.Parameters.AddWithValue(p.Key, p.Value ?? DBNull.Value);
