@@ -19,7 +19,6 @@ namespace talnoza.Data.MSAccessAdapter
         {
             get { return connection; }
         }
-        //###methods
         internal OleDbCommand commandFactory()
         {
             return commandFactory("");
@@ -33,17 +32,14 @@ namespace talnoza.Data.MSAccessAdapter
             cmd.CommandText = sql;
             return cmd;
         }
-        //###fields
         private string pHost = "localhost";
         private string pStringParameters = "";
         private string pProvider = "";
         private string pDataSource = "";
-        //##members
         public MSAccessEngine(string XMLSQLData, int SchemaVersion)
         {
             initEngine(engineName, XMLSQLData, SchemaVersion);
         }
-        //###properties
         public string Host
         {
             get { return pHost; }
@@ -85,18 +81,15 @@ namespace talnoza.Data.MSAccessAdapter
         {
             get { return pLastException; }
         }
-        //###fields
         private MSAccessEngine pEngine = null;
         private talnoza.Data.DataAccess.AccessException pLastException = null;
         private Session pSession = null;
 
 
-        //##members
         public MSAccessAccess()
         {
             pLastException = new AccessException();
         }
-        //###methods
         public Session Session
         {
             get { return pSession; }
@@ -220,7 +213,6 @@ namespace talnoza.Data.MSAccessAdapter
                 return false;
             }
         }
-        //###methods
         private string hashMD5(string v)
         {
             MD5 md5 = new MD5CryptoServiceProvider();

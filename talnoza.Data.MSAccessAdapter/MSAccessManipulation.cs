@@ -465,10 +465,8 @@ namespace talnoza.Data.MSAccessAdapter
             //Borramos los Removidos
             OleDbCommand cmd;
             List<Entity> l = (List<Entity>)col.getRemovedList();
-            Entity entidad;
-            foreach(Entity e in l)
+            foreach(Entity entidad in l)
             {
-                entidad = e as Entity;
                 if (entidad.sys_pk > 0)
                 {
                     cmd = ThisAccess.DBEngine.commandFactory("DELETE FROM " + entidad.table + " WHERE sys_pk=" + entidad.sys_pk.ToString());
@@ -487,9 +485,8 @@ namespace talnoza.Data.MSAccessAdapter
                     }
                 }
             }
-            foreach (Entity e in col)
+            foreach (Entity entidad in col)
             {
-                entidad = e as Entity;
                 if (entidad.isdirty)
                     if (!save(entidad, 0, Recursive, col.childsEntityFKey))
                         return false;
@@ -605,8 +602,7 @@ namespace talnoza.Data.MSAccessAdapter
         public bool checkLock(int lockid, string table)
         {
             object chkres;
-            OleDbCommand cmd = new OleDbCommand();
-            cmd = ThisAccess.DBEngine.commandFactory("SELECT sys_pk FROM sys_catalog WHERE objectname=?");
+            OleDbCommand cmd = ThisAccess.DBEngine.commandFactory("SELECT sys_pk FROM sys_catalog WHERE objectname=?");
             cmd.Parameters.AddWithValue("@objectname", table ?? "");
             object res = cmd.ExecuteScalar();
             if (res == null)

@@ -78,10 +78,9 @@ namespace talnoza.Data.MSAccessAdapter
 
         public bool create_sys_catalog()
         {
-            OleDbCommand cmd = new OleDbCommand();
             try
             {
-                cmd = ThisAccess.DBEngine.commandFactory(@"CREATE TABLE sys_catalog(
+                OleDbCommand cmd = ThisAccess.DBEngine.commandFactory(@"CREATE TABLE sys_catalog(
 	                                                    sys_pk int IDENTITY(1,1) NOT NULL CONSTRAINT idx_sys_catalog_pk PRIMARY KEY,
 	                                                    sys_timestamp datetime NOT NULL,
 	                                                    sys_guid varchar(32) NOT NULL UNIQUE,
@@ -285,9 +284,7 @@ namespace talnoza.Data.MSAccessAdapter
 
         private bool insertObjectName(string name, string type, string description)
         {
-            MSAccessEngine DDBB = ThisAccess.DBEngine;
-            OleDbCommand cmd;
-            cmd = DDBB.commandFactory(@"INSERT INTO sys_catalog
+            OleDbCommand cmd = ThisAccess.DBEngine.commandFactory(@"INSERT INTO sys_catalog
                                                    (sys_timestamp
                                                    ,sys_guid
                                                    ,sys_dtcreated
@@ -318,7 +315,7 @@ namespace talnoza.Data.MSAccessAdapter
         public bool addFields(string table, System.Collections.Generic.List<object> fields)
         {
             string sqlfieldlist = "";
-            System.Collections.Generic.List<string> foreingnkeys = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> foreignKeys = new System.Collections.Generic.List<string>();
 
             table = table.Replace("'", "'''");
             OleDbCommand cmd;
@@ -336,7 +333,7 @@ namespace talnoza.Data.MSAccessAdapter
                 if (fld.GetType().Name == "entityFieldDef" || fld.GetType().Name == "entityField")
                 {
                     sqlfieldlist += " INT ";
-                    foreingnkeys.Add("ALTER TABLE " + table +
+                    foreignKeys.Add("ALTER TABLE " + table +
                         " ADD CONSTRAINT fk_" + Guid.NewGuid().ToString().Replace("-", "").ToLower().Substring(0, 32) +
                         " FOREIGN KEY  (" + Field.field + ")" +
                         " REFERENCES " + ((entityFieldDef)fld).entity + " (" + ((entityFieldDef)fld).keyfield + ");");
@@ -404,12 +401,11 @@ namespace talnoza.Data.MSAccessAdapter
             }
             else
             {
-                MSAccessEngine DDBB = ThisAccess.DBEngine;
-                cmd = DDBB.commandFactory("ALTER TABLE " + table + " ADD " + sqlfieldlist + ";");
+                cmd = ThisAccess.DBEngine.commandFactory("ALTER TABLE " + table + " ADD " + sqlfieldlist + ";");
                 try
                 {
                     cmd.ExecuteNonQuery();
-                    foreach (string str in foreingnkeys)
+                    foreach (string str in foreignKeys)
                     {
                         cmd.CommandText = str;
                         cmd.ExecuteNonQuery();
@@ -426,9 +422,7 @@ namespace talnoza.Data.MSAccessAdapter
 
         public bool dropField(string table, string field)
         {
-            MSAccessEngine DDBB = ThisAccess.DBEngine;
-            OleDbCommand cmd;
-            cmd = DDBB.commandFactory("ALTER TABLE " + table.Replace("'", "'''") + " DROP COLUMN " + field .Replace("'","'''") + ";");
+            OleDbCommand cmd = ThisAccess.DBEngine.commandFactory("ALTER TABLE " + table.Replace("'", "'''") + " DROP COLUMN " + field .Replace("'","'''") + ";");
             try
             {
                 cmd.ExecuteNonQuery();
@@ -467,8 +461,7 @@ namespace talnoza.Data.MSAccessAdapter
 
         public bool dropIndex(string table, string idxname)
         {
-            MSAccessEngine DDBB = ThisAccess.DBEngine;
-            OleDbCommand cmd = DDBB.commandFactory("DROP INDEX " + idxname.Replace("'", "'''") + " ON " + table.Replace("'", "'''") + ";");
+            OleDbCommand cmd = ThisAccess.DBEngine.commandFactory("DROP INDEX " + idxname.Replace("'", "'''") + " ON " + table.Replace("'", "'''") + ";");
             try
             {
                 cmd.ExecuteNonQuery();
@@ -640,44 +633,44 @@ namespace talnoza.Data.MSAccessAdapter
                                 cmd.CommandText = cmd.CommandText.Replace("@{" + par.Key + "}", valorstr);
                             }
                             else
-                                cmd.Parameters.Add("@" + par.Key, OleDbType.VarChar, (((string)par.Value).ToString()).Length).Value = (string)par.Value;
+                                cmd.Parameters.Add("@" + par.Key, OleDbType.VarChar, ((string)par.Value).Length).Value = par.Value;
                             break;
                         case "short":
                         case "int16":
-                            cmd.Parameters.Add(par.Key, OleDbType.SmallInt).Value = (short)par.Value;
+                            cmd.Parameters.Add(par.Key, OleDbType.SmallInt).Value = par.Value;
                             break;
                         case "int":
                         case "int32":
-                            cmd.Parameters.Add(par.Key, OleDbType.Integer).Value = (int)par.Value;
+                            cmd.Parameters.Add(par.Key, OleDbType.Integer).Value = par.Value;
                             break;
                         case "long":
                         case "int64":
-                            cmd.Parameters.Add(par.Key, OleDbType.BigInt).Value = (long)par.Value;
+                            cmd.Parameters.Add(par.Key, OleDbType.BigInt).Value = par.Value;
                             break;
                         case "byte":
                         case "byte[]":
                             if (par.Value.GetType().IsArray)
                             {
-                                cmd.Parameters.Add(par.Key, OleDbType.VarBinary, ((byte[])par.Value).Length).Value = (byte[])par.Value;
+                                cmd.Parameters.Add(par.Key, OleDbType.VarBinary, ((byte[])par.Value).Length).Value = par.Value;
                             }
-                            else cmd.Parameters.Add(par.Key, OleDbType.UnsignedTinyInt).Value = (byte)par.Value;
+                            else cmd.Parameters.Add(par.Key, OleDbType.UnsignedTinyInt).Value = par.Value;
                             break;
                         case "bool":
                         case "boolean":
-                            cmd.Parameters.Add(par.Key, OleDbType.Boolean).Value = (bool)par.Value;
+                            cmd.Parameters.Add(par.Key, OleDbType.Boolean).Value = par.Value;
                             break;
                         case "datetime":
-                            cmd.Parameters.Add(par.Key, OleDbType.DBTimeStamp).Value = (DateTime)par.Value;
+                            cmd.Parameters.Add(par.Key, OleDbType.DBTimeStamp).Value = par.Value;
                             break;
                         case "decimal":
-                            cmd.Parameters.Add(par.Key, OleDbType.Decimal).Value = (decimal)par.Value;
+                            cmd.Parameters.Add(par.Key, OleDbType.Decimal).Value = par.Value;
                             break;
                         case "float":
                         case "single":
-                            cmd.Parameters.Add(par.Key, OleDbType.Single).Value = (float)par.Value;
+                            cmd.Parameters.Add(par.Key, OleDbType.Single).Value = par.Value;
                             break;
                         case "double":
-                            cmd.Parameters.Add(par.Key, OleDbType.Double).Value = (double)par.Value;
+                            cmd.Parameters.Add(par.Key, OleDbType.Double).Value = par.Value;
                             break;
                         default:
                             cmd.Parameters.AddWithValue(par.Key, par.Value ?? DBNull.Value);
