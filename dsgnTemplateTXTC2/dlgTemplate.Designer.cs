@@ -40,16 +40,16 @@ namespace dsgnTemplateTXTC2
             this.toolStripFormat = new System.Windows.Forms.ToolStrip();
             this.abrirToolStripButton = new System.Windows.Forms.ToolStripButton();
             this.nuevoToolStripButton = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton1 = new System.Windows.Forms.ToolStripButton();
+            this.guardarToolStripButton = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator6 = new System.Windows.Forms.ToolStripSeparator();
             this.tsConfigPage = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton3 = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton7 = new System.Windows.Forms.ToolStripButton();
+            this.vistaPreviaToolStripButton = new System.Windows.Forms.ToolStripButton();
+            this.propiedadesToolStripButton = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
             this.toolStripCmbDTemplate = new System.Windows.Forms.ToolStripComboBox();
-            this.toolStripButton4 = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton2 = new System.Windows.Forms.ToolStripButton();
-            this.toolStripButton5 = new System.Windows.Forms.ToolStripButton();
+            this.agregarOrigenToolStripButton = new System.Windows.Forms.ToolStripButton();
+            this.editarOrigenToolStripButton = new System.Windows.Forms.ToolStripButton();
+            this.eliminarOrigenToolStripButton = new System.Windows.Forms.ToolStripButton();
             this.toolStripCmbFields = new System.Windows.Forms.ToolStripComboBox();
             this.toolAddField = new System.Windows.Forms.ToolStripButton();
             this.toolStripEliminarCampo = new System.Windows.Forms.ToolStripButton();
@@ -175,16 +175,16 @@ namespace dsgnTemplateTXTC2
             this.toolStripFormat.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.abrirToolStripButton,
             this.nuevoToolStripButton,
-            this.toolStripButton1,
+            this.guardarToolStripButton,
             this.toolStripSeparator6,
             this.tsConfigPage,
-            this.toolStripButton3,
-            this.toolStripButton7,
+            this.vistaPreviaToolStripButton,
+            this.propiedadesToolStripButton,
             this.toolStripSeparator4,
             this.toolStripCmbDTemplate,
-            this.toolStripButton4,
-            this.toolStripButton2,
-            this.toolStripButton5,
+            this.agregarOrigenToolStripButton,
+            this.editarOrigenToolStripButton,
+            this.eliminarOrigenToolStripButton,
             this.toolStripCmbFields,
             this.toolAddField,
             this.toolStripEliminarCampo,
@@ -221,15 +221,15 @@ namespace dsgnTemplateTXTC2
             this.nuevoToolStripButton.Text = "&Nuevo";
             this.nuevoToolStripButton.Click += new System.EventHandler(this.nuevoToolStripButton_Click);
             // 
-            // toolStripButton1
+            // guardarToolStripButton
             // 
-            this.toolStripButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButton1.Image = ((System.Drawing.Image)(resources.GetObject("toolStripButton1.Image")));
-            this.toolStripButton1.ImageTransparentColor = System.Drawing.Color.Magenta;
-            this.toolStripButton1.Name = "toolStripButton1";
-            this.toolStripButton1.Size = new System.Drawing.Size(23, 22);
-            this.toolStripButton1.Text = "Guardar";
-            this.toolStripButton1.Click += new System.EventHandler(this.toolStripButton1_Click);
+            this.guardarToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.guardarToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("guardarToolStripButton.Image")));
+            this.guardarToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this.guardarToolStripButton.Name = "guardarToolStripButton";
+            this.guardarToolStripButton.Size = new System.Drawing.Size(23, 22);
+            this.guardarToolStripButton.Text = "Guardar";
+            this.guardarToolStripButton.Click += new System.EventHandler(this.guardarToolStripButton_Click);
             // 
             // toolStripSeparator6
             // 
@@ -246,26 +246,26 @@ namespace dsgnTemplateTXTC2
             this.tsConfigPage.Text = "Configuración de página";
             this.tsConfigPage.Click += new System.EventHandler(this.tsConfigPage_Click);
             // 
-            // toolStripButton3
+            // vistaPreviaToolStripButton
             // 
-            this.toolStripButton3.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButton3.Image = ((System.Drawing.Image)(resources.GetObject("toolStripButton3.Image")));
-            this.toolStripButton3.ImageTransparentColor = System.Drawing.Color.Magenta;
-            this.toolStripButton3.Name = "toolStripButton3";
-            this.toolStripButton3.Size = new System.Drawing.Size(23, 22);
-            this.toolStripButton3.Text = "Vista previa";
-            this.toolStripButton3.Click += new System.EventHandler(this.toolStripButton3_Click);
+            this.vistaPreviaToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.vistaPreviaToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("vistaPreviaToolStripButton.Image")));
+            this.vistaPreviaToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this.vistaPreviaToolStripButton.Name = "vistaPreviaToolStripButton";
+            this.vistaPreviaToolStripButton.Size = new System.Drawing.Size(23, 22);
+            this.vistaPreviaToolStripButton.Text = "Vista previa";
+            this.vistaPreviaToolStripButton.Click += new System.EventHandler(this.vistaPreviaToolStripButton_Click);
             // 
-            // toolStripButton7
+            // propiedadesToolStripButton
             // 
-            this.toolStripButton7.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButton7.Image = ((System.Drawing.Image)(resources.GetObject("toolStripButton7.Image")));
-            this.toolStripButton7.ImageTransparentColor = System.Drawing.Color.Magenta;
-            this.toolStripButton7.Name = "toolStripButton7";
-            this.toolStripButton7.Size = new System.Drawing.Size(23, 22);
-            this.toolStripButton7.Text = "Propiedades";
-            this.toolStripButton7.Visible = false;
-            this.toolStripButton7.Click += new System.EventHandler(this.toolStripButton7_Click);
+            this.propiedadesToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.propiedadesToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("propiedadesToolStripButton.Image")));
+            this.propiedadesToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this.propiedadesToolStripButton.Name = "propiedadesToolStripButton";
+            this.propiedadesToolStripButton.Size = new System.Drawing.Size(23, 22);
+            this.propiedadesToolStripButton.Text = "Propiedades";
+            this.propiedadesToolStripButton.Visible = false;
+            this.propiedadesToolStripButton.Click += new System.EventHandler(this.propiedadesToolStripButton_Click);
             // 
             // toolStripSeparator4
             // 
@@ -279,35 +279,35 @@ namespace dsgnTemplateTXTC2
             this.toolStripCmbDTemplate.Size = new System.Drawing.Size(121, 25);
             this.toolStripCmbDTemplate.SelectedIndexChanged += new System.EventHandler(this.toolStripCmbDTemplate_SelectedIndexChanged);
             // 
-            // toolStripButton4
+            // agregarOrigenToolStripButton
             // 
-            this.toolStripButton4.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButton4.Image = ((System.Drawing.Image)(resources.GetObject("toolStripButton4.Image")));
-            this.toolStripButton4.ImageTransparentColor = System.Drawing.Color.Magenta;
-            this.toolStripButton4.Name = "toolStripButton4";
-            this.toolStripButton4.Size = new System.Drawing.Size(23, 22);
-            this.toolStripButton4.Text = "Agregar origen de registro";
-            this.toolStripButton4.Click += new System.EventHandler(this.toolStripButton4_Click);
+            this.agregarOrigenToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.agregarOrigenToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("agregarOrigenToolStripButton.Image")));
+            this.agregarOrigenToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this.agregarOrigenToolStripButton.Name = "agregarOrigenToolStripButton";
+            this.agregarOrigenToolStripButton.Size = new System.Drawing.Size(23, 22);
+            this.agregarOrigenToolStripButton.Text = "Agregar origen de registro";
+            this.agregarOrigenToolStripButton.Click += new System.EventHandler(this.agregarOrigenToolStripButton_Click);
             // 
-            // toolStripButton2
+            // editarOrigenToolStripButton
             // 
-            this.toolStripButton2.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButton2.Image = ((System.Drawing.Image)(resources.GetObject("toolStripButton2.Image")));
-            this.toolStripButton2.ImageTransparentColor = System.Drawing.Color.Magenta;
-            this.toolStripButton2.Name = "toolStripButton2";
-            this.toolStripButton2.Size = new System.Drawing.Size(23, 22);
-            this.toolStripButton2.Text = "Editar origen de registro";
-            this.toolStripButton2.Click += new System.EventHandler(this.toolStripButton2_Click);
+            this.editarOrigenToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.editarOrigenToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("editarOrigenToolStripButton.Image")));
+            this.editarOrigenToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this.editarOrigenToolStripButton.Name = "editarOrigenToolStripButton";
+            this.editarOrigenToolStripButton.Size = new System.Drawing.Size(23, 22);
+            this.editarOrigenToolStripButton.Text = "Editar origen de registro";
+            this.editarOrigenToolStripButton.Click += new System.EventHandler(this.editarOrigenToolStripButton_Click);
             // 
-            // toolStripButton5
+            // eliminarOrigenToolStripButton
             // 
-            this.toolStripButton5.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-            this.toolStripButton5.Image = ((System.Drawing.Image)(resources.GetObject("toolStripButton5.Image")));
-            this.toolStripButton5.ImageTransparentColor = System.Drawing.Color.Magenta;
-            this.toolStripButton5.Name = "toolStripButton5";
-            this.toolStripButton5.Size = new System.Drawing.Size(23, 22);
-            this.toolStripButton5.Text = "Eliminar";
-            this.toolStripButton5.Click += new System.EventHandler(this.toolStripButton5_Click);
+            this.eliminarOrigenToolStripButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+            this.eliminarOrigenToolStripButton.Image = ((System.Drawing.Image)(resources.GetObject("eliminarOrigenToolStripButton.Image")));
+            this.eliminarOrigenToolStripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this.eliminarOrigenToolStripButton.Name = "eliminarOrigenToolStripButton";
+            this.eliminarOrigenToolStripButton.Size = new System.Drawing.Size(23, 22);
+            this.eliminarOrigenToolStripButton.Text = "Eliminar";
+            this.eliminarOrigenToolStripButton.Click += new System.EventHandler(this.eliminarOrigenToolStripButton_Click);
             // 
             // toolStripCmbFields
             // 
@@ -360,7 +360,7 @@ namespace dsgnTemplateTXTC2
             this.tsImage.Name = "tsImage";
             this.tsImage.Size = new System.Drawing.Size(32, 22);
             this.tsImage.Text = "Imagen";
-            this.tsImage.Click += new System.EventHandler(this.toolStripButton6_Click);
+            this.tsImage.Click += new System.EventHandler(this.tsImage_Click);
             this.tsImage.ButtonClick += new System.EventHandler(this.tsImage_ButtonClick);
             // 
             // incluirImágenToolStripMenuItem
@@ -659,15 +659,15 @@ namespace dsgnTemplateTXTC2
         private TXTextControl.ButtonBar buttonBar1;
         private TXTextControl.StatusBar statusBar1;
         private TXTextControl.TextControl textControl;
-        private System.Windows.Forms.ToolStripButton toolStripButton1;
+        private System.Windows.Forms.ToolStripButton guardarToolStripButton;
         private System.Windows.Forms.ToolStripComboBox toolStripCmbDTemplate;
-        private System.Windows.Forms.ToolStripButton toolStripButton2;
+        private System.Windows.Forms.ToolStripButton editarOrigenToolStripButton;
         private System.Windows.Forms.ToolStripComboBox toolStripCmbFields;
         private System.Windows.Forms.ToolStripButton toolAddField;
-        private System.Windows.Forms.ToolStripButton toolStripButton4;
-        private System.Windows.Forms.ToolStripButton toolStripButton5;
+        private System.Windows.Forms.ToolStripButton agregarOrigenToolStripButton;
+        private System.Windows.Forms.ToolStripButton eliminarOrigenToolStripButton;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
-        private System.Windows.Forms.ToolStripButton toolStripButton3;
+        private System.Windows.Forms.ToolStripButton vistaPreviaToolStripButton;
         private System.Windows.Forms.ToolStripDropDownButton toolStripTable;
         private System.Windows.Forms.ToolStripDropDownButton toolStripSystem;
         private System.Windows.Forms.ToolStripMenuItem fechaToolStripMenuItem;
@@ -701,7 +701,7 @@ namespace dsgnTemplateTXTC2
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator4;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator5;
-        private System.Windows.Forms.ToolStripButton toolStripButton7;
+        private System.Windows.Forms.ToolStripButton propiedadesToolStripButton;
         private System.Windows.Forms.ToolStripButton toolStripEliminarCampo;
         private System.Windows.Forms.ToolStripButton tsConfigPage;
         private System.Windows.Forms.SaveFileDialog saveFileDialog;

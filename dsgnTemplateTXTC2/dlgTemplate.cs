@@ -116,12 +116,12 @@ namespace dsgnTemplateTXTC2
             return false;
         }
 
-        private void toolStripButton1_Click(object sender, EventArgs e)
+        private void guardarToolStripButton_Click(object sender, EventArgs e)
         {
             this.save();
        }
 
-        private void toolStripButton4_Click(object sender, EventArgs e)
+        private void agregarOrigenToolStripButton_Click(object sender, EventArgs e)
         {
             addDTemplate();
         }
@@ -312,7 +312,7 @@ namespace dsgnTemplateTXTC2
         }
 
 
-        private void toolStripButton2_Click(object sender, EventArgs e)
+        private void editarOrigenToolStripButton_Click(object sender, EventArgs e)
         {
             editDTemplate();
         }
@@ -407,7 +407,7 @@ namespace dsgnTemplateTXTC2
 
         }
 
-        private void toolStripButton3_Click(object sender, EventArgs e)
+        private void vistaPreviaToolStripButton_Click(object sender, EventArgs e)
         {
             // The preview receives the template path, not the editor content, so it reflects
             // whatever was last saved to that file.
@@ -604,7 +604,7 @@ namespace dsgnTemplateTXTC2
             }
         }
 
-        private void toolStripButton6_Click(object sender, EventArgs e)
+        private void tsImage_Click(object sender, EventArgs e)
         {
         }
 
@@ -653,12 +653,12 @@ namespace dsgnTemplateTXTC2
             }
         }
 
-        private void toolStripButton7_Click(object sender, EventArgs e)
+        private void propiedadesToolStripButton_Click(object sender, EventArgs e)
         {
 
         }
 
-        private void toolStripButton5_Click(object sender, EventArgs e)
+        private void eliminarOrigenToolStripButton_Click(object sender, EventArgs e)
         {
             deleteDTemplate();
         }

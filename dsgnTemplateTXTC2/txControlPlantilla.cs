@@ -289,7 +289,7 @@ namespace dsgnTemplateTXTC2
         public string lastError = "";
 
         /// <summary>
-        /// Devuelve el System.type equivalente a un ADOType. Utiliza las variables genericas y mediante la aplicación getType lo asigna para enviar como tipo de campo al datatable
+        /// Devuelve el System.type equivalente a un ADOType, para enviar como tipo de campo al datatable
         /// </summary>
         /// <param name="adotype"></param>
         /// <returns></returns>
@@ -299,48 +299,45 @@ namespace dsgnTemplateTXTC2
             //https://msdn.microsoft.com/es-es/library/microsoft.visualbasic.vartype.aspx
             switch (adotype)
             {
-                // Each case gets a System.Type by calling GetType on a local value, which gives
-                // the same result as typeof for that type.
-                case DataTypeEnum.adBoolean: bool bType = false; return bType.GetType();
+                case DataTypeEnum.adBoolean: return typeof(bool);
 
-                case DataTypeEnum.adChar: Char CType = 'c'; return CType.GetType();
+                case DataTypeEnum.adChar: return typeof(Char);
 
                 // adCurrency and adDecimal both map to decimal.
-                case DataTypeEnum.adCurrency: decimal decCType = 0; return decCType.GetType();
+                case DataTypeEnum.adCurrency: return typeof(decimal);
 
-                // The four date and time kinds all map to DateTime; DateTime.Now is read only for
-                // its type.
+                // The four date and time kinds all map to DateTime.
                 case DataTypeEnum.adDate:
                 case DataTypeEnum.adDBDate:
                 case DataTypeEnum.adDBTime:
-                case DataTypeEnum.adDBTimeStamp: return DateTime.Now.GetType();
+                case DataTypeEnum.adDBTimeStamp: return typeof(DateTime);
 
-                case DataTypeEnum.adDecimal: decimal decType = 0; return decType.GetType();
+                case DataTypeEnum.adDecimal: return typeof(decimal);
 
-                case DataTypeEnum.adDouble: double dType = 0; return dType.GetType();
+                case DataTypeEnum.adDouble: return typeof(double);
 
-                case DataTypeEnum.adInteger: int intType = 0; return intType.GetType();
+                case DataTypeEnum.adInteger: return typeof(int);
 
-                case DataTypeEnum.adBigInt: long bigintType = 0; return bigintType.GetType();
+                case DataTypeEnum.adBigInt: return typeof(long);
 
                 // adNumeric maps to double, while adDecimal above maps to decimal.
-                case DataTypeEnum.adNumeric: double numeType = 0; return numeType.GetType();
+                case DataTypeEnum.adNumeric: return typeof(double);
 
-                case DataTypeEnum.adSingle: Single sType = 0; return sType.GetType();
+                case DataTypeEnum.adSingle: return typeof(Single);
 
-                case DataTypeEnum.adSmallInt: short smintType = 0; return smintType.GetType();
+                case DataTypeEnum.adSmallInt: return typeof(short);
 
                 // adTinyInt maps to Int16, and adUnsignedTinyInt below maps to UInt16, so both
                 // tiny kinds map to 16-bit types.
-                case DataTypeEnum.adTinyInt: short tyintType = 0; return tyintType.GetType();
+                case DataTypeEnum.adTinyInt: return typeof(short);
 
-                case DataTypeEnum.adUnsignedBigInt: UInt64 ubigintType = 0; return ubigintType.GetType();
+                case DataTypeEnum.adUnsignedBigInt: return typeof(UInt64);
 
-                case DataTypeEnum.adUnsignedInt: UInt32 uintType = 0; return uintType.GetType();
+                case DataTypeEnum.adUnsignedInt: return typeof(UInt32);
 
-                case DataTypeEnum.adUnsignedSmallInt: UInt16 usmintType = 0; return usmintType.GetType();
+                case DataTypeEnum.adUnsignedSmallInt: return typeof(UInt16);
 
-                case DataTypeEnum.adUnsignedTinyInt: UInt16 ubyteType = 0; return ubyteType.GetType();
+                case DataTypeEnum.adUnsignedTinyInt: return typeof(UInt16);
 
                 // These kinds, including GUID, binary, variant and file time, map to string, the
                 // same as any kind not listed, which falls through to the last line.
@@ -359,9 +356,9 @@ namespace dsgnTemplateTXTC2
                 case DataTypeEnum.adVarNumeric:
                 case DataTypeEnum.adVarWChar:
                 case DataTypeEnum.adVariant:
-                    string strType = ""; return strType.GetType();
+                    return typeof(string);
             }
-            string unknownType = ""; return unknownType.GetType();
+            return typeof(string);
         }
 
         /// <summary>
@@ -567,7 +564,7 @@ namespace dsgnTemplateTXTC2
                         // t" gives the list a, b.
                         for (int i = 0; i < reader_oledb.FieldCount; i++)
                         {
-                            oList.Add(reader_oledb.GetName(i).ToString());
+                            oList.Add(reader_oledb.GetName(i));
                         }
 
                         // The reader is closed before returning so it does not stay open on the
@@ -591,7 +588,7 @@ namespace dsgnTemplateTXTC2
                         oList = new System.Collections.ArrayList();
                         for (int i = 0; i < reader_mysql.FieldCount; i++)
                         {
-                            oList.Add(reader_mysql.GetName(i).ToString());
+                            oList.Add(reader_mysql.GetName(i));
                         }
 
                         reader_mysql.Close();
