@@ -101,6 +101,13 @@ namespace tests
             Ui.Call(editor(dlg), "OnKeyPress", new KeyPressEventArgs('A'));
             Assert.StartsWith("ACliente: ", editor(dlg).Text);
             close(dlg);
+
+            // In a new template each typed character follows the one before, repeated ones too.
+            dlg = designer("");
+            foreach (char c in "Cliente: ")
+                Ui.Call(editor(dlg), "OnKeyPress", new KeyPressEventArgs(c));
+            Assert.Equal("Cliente: ", editor(dlg).Text);
+            close(dlg);
         }
 
         [Fact]

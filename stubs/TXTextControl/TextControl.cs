@@ -256,13 +256,13 @@ namespace TXTextControl
                 {
                     string text = (string)s.Item;
                     int at = inputPosition - s.Start;
-                    index = container.IndexOf(s.Item);
+                    index = container.FindIndex(o => ReferenceEquals(o, s.Item));
                     container[index] = text.Substring(0, at);
                     container.Insert(index + 1, text.Substring(at));
                     index++;
                 }
                 else
-                    index = container.IndexOf(s.Item) + (inputPosition <= s.Start && s.Length > 0 ? 0 : 1);
+                    index = container.FindIndex(o => ReferenceEquals(o, s.Item)) + (inputPosition <= s.Start && s.Length > 0 ? 0 : 1);
             }
             container.Insert(index, item);
             layout();
@@ -472,7 +472,7 @@ namespace TXTextControl
                 if (s != null && s.Item is string && inputPosition > s.Start)
                 {
                     int at = inputPosition - s.Start;
-                    s.Container[s.Container.IndexOf(s.Item)] = ((string)s.Item).Remove(at - 1, 1);
+                    s.Container[s.Container.FindIndex(o => ReferenceEquals(o, s.Item))] = ((string)s.Item).Remove(at - 1, 1);
                     inputPosition--;
                     changed();
                 }
